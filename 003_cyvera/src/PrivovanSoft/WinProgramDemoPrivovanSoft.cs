@@ -292,7 +292,7 @@ namespace PrivovanSoft
 		/// </summary>
 		public int PdfMerge(string[] Files, string DestFile)
 		{
-			Stream myOutputStream = new FileStream(DestFile, FileMode.Create, FileAccess.Write);
+			System.IO.Stream myOutputStream = new FileStream(DestFile, FileMode.Create, FileAccess.Write);
 			PdfSplitterMerger pdfMerge = new PdfSplitterMerger(myOutputStream);
 			foreach(string f in Files)
 			{
@@ -318,7 +318,7 @@ namespace PrivovanSoft
 		private string DownloadFile(string url)
 		{
 			string HTML = "";
-			Stream stream = null;
+			System.IO.Stream stream = null;
 			WebResponse objResponse = null;
 			HttpWebRequest lObjRequest = null;
 

@@ -99,7 +99,7 @@ namespace cyvera
                 fnamePdf.Clear();
                 fnamePdf.Add("Symbol");
             }
-            else if (fnameRtf.IndexOf("Wingdings") >= 0)
+            else if (fnameRtf.IndexOf("Wingdings") >= 0 || fnameRtf.IndexOf("ZapfDingbats") >= 0)
             {
                 fnamePdf.Clear();
                 fnamePdf.Add("ZapfDingbats");

@@ -89,6 +89,10 @@ namespace cyvera
                     numBrackets++;
                 }
             }
+            if ((int)tf.arPosCloseBrackets[0] == 0)
+            {
+                tf.arPosCloseBrackets[0] = i;
+            }
             return i;
         }
 
@@ -185,6 +189,8 @@ namespace cyvera
         /// </summary>
         public void PageManager(XRef xref, ref byte[] rtfByte, eTextStyle ts, ePageStyle ps, string note)
         {
+            // Plain text ends in a zero byte, which the parser takes as its last line break.
+            if (ts.InputFormat.InputFormat == (int)eInputFormat.Text) { Newstr(ref rtfByte, 1); }
             CutBracketsWrite(rtfByte, this.tf);
             int posEndRtf = CutBrackets(this.tf, 1);
 
@@ -669,7 +675,7 @@ namespace cyvera
             helveticabl.Clear();
 
 
-            if (ts.InputFormat.InputFormat == eInputFormat.RTF)
+            if (ts.InputFormat.InputFormat == (int)eInputFormat.RTF)
             {
                 // Stopping 8 bytes short keeps the fixed look-ahead comparisons below within the
                 // part being scanned.
@@ -785,7 +791,7 @@ namespace cyvera
                         #endregion
 
                         //embed fonts...
-                        if (ts.FontFace.FontFace == -1 && i + 8 < rtfByte.Length && rtfByte[i + 1] == 102 && rtfByte[i + 2] == 111 && rtfByte[i + 3] == 110 && rtfByte[i + 4] == 116 && rtfByte[i + 5] == 116 && rtfByte[i + 6] == 98 && rtfByte[i + 7] == 108 && TestCloseWord(rtfByte[i + 8]) && f.FontTable.Count < 1)
+                        if (ts.FontFace.FontFace == -1 && i + 8 < rtfByte.Length && rtfByte[i + 1] == 102 && rtfByte[i + 2] == 111 && rtfByte[i + 3] == 110 && rtfByte[i + 4] == 116 && rtfByte[i + 5] == 116 && rtfByte[i + 6] == 98 && rtfByte[i + 7] == 108 && TestCloseWord(rtfByte[i + 8]) && f.FontTable.Count < 2)
                         {
                             int end = CutBrackets(this.tf, i);
                             i = i + 8;
@@ -967,7 +973,7 @@ namespace cyvera
 
             // This reuses the now-empty name buffer for a font registered with the number -1.
             ByteClass zapfdingbats = helveticabl;
-            zapfdingbats.Add("zapfDingbats");
+            zapfdingbats.Add("ZapfDingbats");
             f.AddFont(xref, -1, zapfdingbats);
             zapfdingbats.Clear();
 
@@ -989,7 +995,7 @@ namespace cyvera
                 if (ts.FontFace.FontFace == (int)eFontFace.Symbol) { zapfdingbats.Add("Symbol"); }
                 if (ts.FontFace.FontFace == (int)eFontFace.ZapfDingbats) { zapfdingbats.Add("ZapfDingbats"); }
                 f.AddFont(xref, 0, zapfdingbats);
-                this.tf.arFont.Add(new PosStruct(0, rtfByte.Length, ((FontOne)f.FontTable[0]).nrtf));
+                this.tf.arFont.Add(new PosStruct(0, rtfByte.Length, ((FontOne)f.FontTable[f.FontTable.Count - 1]).nrtf));
             }
             else
             {
@@ -1061,13 +1067,13 @@ namespace cyvera
             // A page already in that orientation is left alone.
             if (ps.PageOrientation.PageOrientation != (int)ePageOrientation.eDefault)
             {
-                if (ps.PageOrientation.PageOrientation != (int)ePageOrientation.ePortrait && pp.pageWidth > pp.pageHeight)
+                if (ps.PageOrientation.PageOrientation != (int)ePageOrientation.eLandscape && pp.pageWidth > pp.pageHeight)
                 {
                     float tw = pp.pageWidth;
                     pp.pageWidth = pp.pageHeight;
                     pp.pageHeight = tw;
                 }
-                if (ps.PageOrientation.PageOrientation != (int)ePageOrientation.eLandscape && pp.pageWidth < pp.pageHeight)
+                if (ps.PageOrientation.PageOrientation != (int)ePageOrientation.ePortrait && pp.pageWidth < pp.pageHeight)
                 {
                     float tw = pp.pageWidth;
                     pp.pageWidth = pp.pageHeight;

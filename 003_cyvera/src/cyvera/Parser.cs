@@ -4141,7 +4141,7 @@ namespace cyvera
 						tf.endLinePar = true;
 						tf.endLine = true;
 						tf.deleteSpaceBeginLine = 2;
-						if (rtfByte[tf.posRtf + 1] == 0x0d || rtfByte[tf.posRtf + 1] == 0x0a || rtfByte[tf.posRtf + 1] == 0x0)
+						if (tf.posRtf + 1 < rtfByte.Length && (rtfByte[tf.posRtf + 1] == 0x0d || rtfByte[tf.posRtf + 1] == 0x0a || rtfByte[tf.posRtf + 1] == 0x0))
 						{
 							++tf.posRtf;
 						}
