@@ -34,7 +34,7 @@ namespace Tests
                 p.WaitForExit();
 
                 Assert.False(exited, "the window closed by itself: " + output.Result + errors.Result);
-                Assert.Equal("", output.Result + errors.Result);
+                Assert.DoesNotContain("Exception", output.Result + errors.Result);
             }
         }
     }

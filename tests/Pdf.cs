@@ -19,14 +19,14 @@ namespace Tests
 
         public static int PageCount(string pdf)
         {
-            return Regex.Matches(pdf, @"/Type /Page\r").Count;
+            return Regex.Matches(pdf, @"/Type\s*/Page(?!s)").Count;
         }
 
         /// <summary>The strings shown by Tj, joined with spaces, per content stream.</summary>
         public static List<string> PageTexts(string pdf)
         {
             var pages = new List<string>();
-            foreach (Match m in Regex.Matches(pdf, @"stream\r(.*?)endstream", RegexOptions.Singleline))
+            foreach (Match m in Regex.Matches(pdf, @"\bstream\s(.*?)endstream", RegexOptions.Singleline))
             {
                 var sb = new StringBuilder();
                 foreach (Match t in Regex.Matches(m.Groups[1].Value, @"\((.*?)\) ?Tj"))
@@ -40,11 +40,12 @@ namespace Tests
 
         public static void AssertXrefPointsAtObjects(string pdf)
         {
-            int x = pdf.LastIndexOf("\rxref\r", StringComparison.Ordinal) + 1;
-            Assert.True(x > 0, "no xref table");
-            Assert.EndsWith("startxref\r" + x + "\r%%EOF", pdf);
-            var entries = Regex.Matches(pdf.Substring(x), @"(\d{10}) (\d{5}) ([nf])");
-            Assert.True(entries.Count > 1);
+            Match start = Regex.Match(pdf, @"startxref[\r\n]+(\d+)[\r\n]+%%EOF[\r\n]*$");
+            Assert.True(start.Success, "no startxref at the end");
+            int x = int.Parse(start.Groups[1].Value);
+            Assert.True(pdf.Substring(x).StartsWith("xref"), "startxref does not point at xref");
+            var entries = Regex.Matches(pdf.Substring(x, pdf.IndexOf("trailer", x) - x), @"(\d{10}) (\d{5}) ([nf])");
+            Assert.Contains("/Size " + entries.Count, pdf.Substring(x));
             for (int i = 1; i < entries.Count; i++)
             {
                 int ofs = int.Parse(entries[i].Groups[1].Value);

@@ -1,35 +1,28 @@
+using System.IO;
+
 namespace cyvera
 {
     /// <summary>
-    /// A PDF file read for splitting and merging. Declaration only until issue #4 fills it.
+    /// A PDF file to split or merge: its path and its pages.
     /// </summary>
     public class ProjectPart
     {
         public string path;
+        /// <summary>
+        /// The 0-based indexes of the file's pages, in page order.
+        /// </summary>
         public int[] Pages;
         public int MaxPage;
 
+        /// <summary>
+        /// Throws on a file that can't be read as a PDF with a classic cross-reference table.
+        /// </summary>
         public void Load(string path)
         {
-            throw new System.NotImplementedException("issue #4");
+            this.path = path;
+            MaxPage = new PdfFile(File.ReadAllBytes(path)).GetPages().Count;
+            Pages = new int[MaxPage];
+            for (int i = 0; i < MaxPage; i++) Pages[i] = i;
         }
-    }
-
-    /// <summary>
-    /// Declaration only until issue #4 fills it.
-    /// </summary>
-    public class PdfSplitterMerger
-    {
-        public PdfSplitterMerger(System.IO.Stream output) { }
-        public void Add(System.IO.Stream input, int[] pages) { throw new System.NotImplementedException("issue #4"); }
-        public void Finish() { }
-    }
-
-    /// <summary>
-    /// Declaration only until issue #4 fills it.
-    /// </summary>
-    public class PdfFileObject
-    {
-        public int number;
     }
 }

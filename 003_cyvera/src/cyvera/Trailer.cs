@@ -17,6 +17,8 @@ namespace cyvera
 
         public void WriteRoot(XRef xref)
         {
+            // /Size, which a trailer must have: the xref entries, the free head entry included.
+            s.Add("/Size " + (xref.Items.Count + 1) + "\r");
             s.Add("/Root ");
             // Needs a Catalog object already added to the XRef.
             s.Add(xref.FindObject(ObjectType.Catalog).GetRef());
