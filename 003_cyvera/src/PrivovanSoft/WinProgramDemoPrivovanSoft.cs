@@ -137,7 +137,7 @@ namespace PrivovanSoft
 				byte[] b = StringToByte(str);
 				File.Delete(fileName);
 				FileStream fs = File.OpenWrite(fileName);
-				fs.Write(b, 0, b.Length-1);
+				fs.Write(b, 0, b.Length);
 				fs.Close(); 
 			}
 			catch (Exception e) 
