@@ -5,7 +5,8 @@ namespace cyvera
     /// are indexed by WinAnsiEncoding code, Symbol and ZapfDingbats by their own built-in codes;
     /// each table starts at code 32, and a control code below it has no width. The values are the
     /// AFM metrics of the metric-compatible URW fonts (NimbusSans, NimbusRoman, NimbusMonoPS,
-    /// StandardSymbolsPS, D050000L); every Courier glyph is 600 wide.
+    /// StandardSymbolsPS, D050000L); every Courier glyph is 600 wide, and the Helvetica obliques
+    /// are as wide as the upright faces.
     /// </summary>
     public class FontWidth
     {
@@ -27,40 +28,6 @@ namespace cyvera
         };
 
         private static readonly short[] helveticaBold = {
-            278, 333, 474, 556, 556, 889, 722, 238, 333, 333, 389, 584, 278, 333, 278, 278,
-            556, 556, 556, 556, 556, 556, 556, 556, 556, 556, 333, 333, 584, 584, 584, 611,
-            975, 722, 722, 722, 722, 667, 611, 778, 722, 278, 556, 722, 611, 833, 722, 778,
-            667, 778, 722, 667, 611, 722, 667, 944, 667, 667, 611, 333, 278, 333, 584, 556,
-            333, 556, 611, 556, 611, 556, 333, 611, 611, 278, 278, 556, 278, 889, 611, 611,
-            611, 611, 389, 556, 333, 611, 556, 778, 556, 556, 500, 389, 280, 389, 584, 350,
-            556, 350, 278, 556, 500, 1000, 556, 556, 333, 1000, 667, 333, 1000, 350, 611, 350,
-            350, 278, 278, 500, 500, 350, 556, 1000, 333, 1000, 556, 333, 944, 350, 500, 667,
-            278, 333, 556, 556, 556, 556, 280, 556, 333, 737, 370, 556, 584, 333, 737, 333,
-            400, 584, 333, 333, 333, 611, 556, 278, 333, 333, 365, 556, 834, 834, 834, 611,
-            722, 722, 722, 722, 722, 722, 1000, 722, 667, 667, 667, 667, 278, 278, 278, 278,
-            722, 722, 778, 778, 778, 778, 778, 584, 778, 722, 722, 722, 722, 667, 667, 611,
-            556, 556, 556, 556, 556, 556, 889, 556, 556, 556, 556, 556, 278, 278, 278, 278,
-            611, 611, 611, 611, 611, 611, 611, 584, 611, 611, 611, 611, 611, 556, 611, 556,
-        };
-
-        private static readonly short[] helveticaOblique = {
-            278, 278, 355, 556, 556, 889, 667, 191, 333, 333, 389, 584, 278, 333, 278, 278,
-            556, 556, 556, 556, 556, 556, 556, 556, 556, 556, 278, 278, 584, 584, 584, 556,
-            1015, 667, 667, 722, 722, 667, 611, 778, 722, 278, 500, 667, 556, 833, 722, 778,
-            667, 778, 722, 667, 611, 722, 667, 944, 667, 667, 611, 278, 278, 278, 469, 556,
-            333, 556, 556, 500, 556, 556, 278, 556, 556, 222, 222, 500, 222, 833, 556, 556,
-            556, 556, 333, 500, 278, 556, 500, 722, 500, 500, 500, 334, 260, 334, 584, 350,
-            556, 350, 222, 556, 333, 1000, 556, 556, 333, 1000, 667, 333, 1000, 350, 611, 350,
-            350, 222, 222, 333, 333, 350, 556, 1000, 333, 1000, 500, 333, 944, 350, 500, 667,
-            278, 333, 556, 556, 556, 556, 260, 556, 333, 737, 370, 556, 584, 333, 737, 333,
-            400, 584, 333, 333, 333, 556, 537, 278, 333, 333, 365, 556, 834, 834, 834, 611,
-            667, 667, 667, 667, 667, 667, 1000, 722, 667, 667, 667, 667, 278, 278, 278, 278,
-            722, 722, 778, 778, 778, 778, 778, 584, 778, 722, 722, 722, 722, 667, 667, 611,
-            556, 556, 556, 556, 556, 556, 889, 500, 556, 556, 556, 556, 278, 278, 278, 278,
-            556, 556, 556, 556, 556, 556, 556, 584, 611, 556, 556, 556, 556, 500, 556, 500,
-        };
-
-        private static readonly short[] helveticaBoldOblique = {
             278, 333, 474, 556, 556, 889, 722, 238, 333, 333, 389, 584, 278, 333, 278, 278,
             556, 556, 556, 556, 556, 556, 556, 556, 556, 556, 333, 333, 584, 584, 584, 611,
             975, 722, 722, 722, 722, 667, 611, 778, 722, 278, 556, 722, 611, 833, 722, 778,
@@ -195,8 +162,8 @@ namespace cyvera
         public int courierBoldObliqueWidthsTab(char c) { return Courier(c); }
         public int helveticaWidthsTab(char c) { return Width(helvetica, c); }
         public int helveticaBoldWidthsTab(char c) { return Width(helveticaBold, c); }
-        public int helveticaObliqueWidthsTab(char c) { return Width(helveticaOblique, c); }
-        public int helveticaBoldObliqueWidthsTab(char c) { return Width(helveticaBoldOblique, c); }
+        public int helveticaObliqueWidthsTab(char c) { return Width(helvetica, c); }
+        public int helveticaBoldObliqueWidthsTab(char c) { return Width(helveticaBold, c); }
         public int timesRomanWidthsTab(char c) { return Width(timesRoman, c); }
         public int timesBoldWidthsTab(char c) { return Width(timesBold, c); }
         public int timesItalicWidthsTab(char c) { return Width(timesItalic, c); }
