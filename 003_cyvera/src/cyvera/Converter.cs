@@ -314,9 +314,6 @@ namespace cyvera
                 {
                     case "p": case "div":
                     case "h1": case "h2": case "h3": case "h4": case "h5": case "h6":
-                        cur.Append("}\\par\r\n");
-                        space = lineStart = true;
-                        break;
                     case "li":
                         cur.Append("}\\par\r\n");
                         space = lineStart = true;
