@@ -111,6 +111,42 @@ namespace Tests
         }
 
         [Fact]
+        public void OrientationWithAutomaticSizeHoldsOnEveryPage()
+        {
+            var conv = new PdfMetamorphosis();
+            conv.PageStyle.PageOrientation.Landscape();
+
+            string pdf = conv.RtfToPdfConvertString(Pages(3));
+
+            Assert.Equal(3, Regex(@"/MediaBox \[0 0 792 612\]", pdf));
+            Assert.Contains("Page number 3", Pdf.PageTexts(pdf)[2]);
+
+            conv.PageStyle.PageOrientation.Portrait();
+            pdf = conv.RtfToPdfConvertString(@"{\rtf1\ansi\paperw15840\paperh12240\landscape{\fonttbl{\f0 Arial;}}\f0 Wide one\page Wide two}");
+            Assert.Equal(2, Regex(@"/MediaBox \[0 0 612 792\]", pdf));
+        }
+
+        [Fact]
+        public void FaceStyleAndDefaultFontPickEachRunsFont()
+        {
+            var conv = new PdfMetamorphosis();
+            conv.TextStyle.FontFace.TimesBold();
+            Assert.Equal("Times-Bold", FontOf(conv.RtfToPdfConvertString("Plain words"), "Plain words"));
+            conv.TextStyle.FontFace.HelveticaOblique();
+            Assert.Equal("Helvetica-Oblique", FontOf(conv.RtfToPdfConvertString("Plain words"), "Plain words"));
+            conv.TextStyle.FontFace.CourierBoldOblique();
+            Assert.Equal("Courier-BoldOblique", FontOf(conv.RtfToPdfConvertString(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 Plain run}"), "Plain run"));
+
+            conv = new PdfMetamorphosis();
+            Assert.Equal("Helvetica", FontOf(conv.RtfToPdfConvertString(@"{\rtf1\ansi\deff0{\fonttbl{\f0\fswiss Arial;}}\pard Text\par}"), "Text"));
+            Assert.Equal("Helvetica", FontOf(conv.RtfToPdfConvertString("Plain words"), "Plain words"));
+            string doc = conv.RtfToPdfConvertString(@"{\rtf1\ansi{\fonttbl{\f0 Times New Roman;}{\f1 Courier New;}}\f0 Roman run \f1 Courier run \f0\b Bold run}");
+            Assert.Equal("Times-Roman", FontOf(doc, "Roman run "));
+            Assert.Equal("Courier", FontOf(doc, "Courier run "));
+            Assert.Equal("Times-Bold", FontOf(doc, "Bold run"));
+        }
+
+        [Fact]
         public void TextStyleFaceSizeColourAlignmentHeaderAndFooterShow()
         {
             var conv = new PdfMetamorphosis();
@@ -158,6 +194,16 @@ namespace Tests
             Assert.IsType<FileNotFoundException>(conv.ErrorTrace);
             Assert.Equal("", conv.RtfToPdfConvertFileToString(missing));
             Assert.False(File.Exists(missing + ".pdf"));
+        }
+
+        /// <summary>The base font of the last Tf set before the run is shown.</summary>
+        static string FontOf(string pdf, string run)
+        {
+            int at = pdf.IndexOf("(" + run + ") Tj");
+            Assert.True(at >= 0, run + " is not shown");
+            var set = System.Text.RegularExpressions.Regex.Matches(pdf.Substring(0, at), @"/(F\d+) [\d.]+ Tf");
+            string name = set[set.Count - 1].Groups[1].Value;
+            return System.Text.RegularExpressions.Regex.Match(pdf, "/Name /" + name + @"\s*/BaseFont /([\w-]+)").Groups[1].Value;
         }
 
         static int Regex(string pattern, string s)

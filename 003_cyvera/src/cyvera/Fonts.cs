@@ -34,9 +34,14 @@ namespace cyvera
             fnamePdf.Clear();
             fnamePdf.Add("Times");
 
+            // A caller's face comes as a PDF name such as "Times-Bold" or "Helvetica-Oblique"; its
+            // style counts as bold or italic too.
+            int bold = fnameRtf.IndexOf("-Bold") >= 0 ? 1 : fsBold;
+            int italic = fnameRtf.IndexOf("-") >= 0 && (fnameRtf.IndexOf("Italic") >= 0 || fnameRtf.IndexOf("Oblique") >= 0) ? 1 : fsItalic;
+
             // Bold and italic are 0 or 1 here, so the key is 0, 1, 10 or 11; other values add no
             // suffix.
-            switch (fsBold * 10 + fsItalic)
+            switch (bold * 10 + italic)
             {
                 case 0://Roman
                     fnamePdf.Add("-Roman");
@@ -60,7 +65,7 @@ namespace cyvera
                 fnamePdf.Add("Helvetica");
 
                 // Plain Helvetica and Courier need no suffix, so case 0 is left out on purpose.
-                switch (fsBold * 10 + fsItalic)
+                switch (bold * 10 + italic)
                 {
                     case 10://Bold
                         fnamePdf.Add("-Bold");
@@ -79,7 +84,7 @@ namespace cyvera
                 fnamePdf.Clear();
                 fnamePdf.Add("Courier");
 
-                switch (fsBold * 10 + fsItalic) 
+                switch (bold * 10 + italic) 
                 {
                     case 10://Bold
                         fnamePdf.Add("-Bold");

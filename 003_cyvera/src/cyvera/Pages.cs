@@ -399,7 +399,8 @@ namespace cyvera
 
         /// <summary>
         /// Margins and page size marked auto (or given as -1) take the values read from the
-        /// document for this section. Explicit caller values are left in place.
+        /// document for this section. Explicit caller values are left in place. On every page the
+        /// size is then turned to the requested orientation.
         /// </summary>
         private void SetMargin(int numSect, PageProperties pp, ePageStyle ps)
         {
@@ -409,6 +410,28 @@ namespace cyvera
             if (ps.PageMarginLeft.GetAuto() == true) { pp.pageMarginLeft = (float)pp.arPageMarginLeft[numSect]; }
             if (ps.PageSize.PageWidth == -1) { pp.pageWidth = (float)pp.arPageWidth[numSect]; }
             if (ps.PageSize.PageHeight == -1) { pp.pageHeight = (float)pp.arPageHeight[numSect]; }
+            SetOrientation(pp, ps);
+        }
+
+        private void SetOrientation(PageProperties pp, ePageStyle ps)
+        {
+            // Width and height are swapped only when they disagree with the requested orientation.
+            // A page already in that orientation is left alone.
+            if (ps.PageOrientation.PageOrientation != (int)ePageOrientation.eDefault)
+            {
+                if (ps.PageOrientation.PageOrientation != (int)ePageOrientation.eLandscape && pp.pageWidth > pp.pageHeight)
+                {
+                    float tw = pp.pageWidth;
+                    pp.pageWidth = pp.pageHeight;
+                    pp.pageHeight = tw;
+                }
+                if (ps.PageOrientation.PageOrientation != (int)ePageOrientation.ePortrait && pp.pageWidth < pp.pageHeight)
+                {
+                    float tw = pp.pageWidth;
+                    pp.pageWidth = pp.pageHeight;
+                    pp.pageHeight = tw;
+                }
+            }
         }
 
         private int AddPage(XRef xref, byte[] rtfByte, int posEndRtf, eTextStyle ts, ePageStyle ps, string note)
@@ -1001,12 +1024,13 @@ namespace cyvera
             {
                 zapfdingbats.Add("Helvetica");
                 // Slot 0 gets Helvetica only when the document declared no fonts. Otherwise the
-                // document's first font is the default.
-                if (f.FontTable.Count < 1)
+                // document's first font, after the trial notice's Times, is the default.
+                int first = f.FontTable.Count < 3 ? 2 : 1;
+                if (f.FontTable.Count < 3)
                 {
                     f.AddFont(xref, 0, zapfdingbats);
                 }
-                this.tf.arFont.Add(new PosStruct(0, rtfByte.Length, ((FontOne)f.FontTable[0]).nrtf));
+                this.tf.arFont.Add(new PosStruct(0, rtfByte.Length, ((FontOne)f.FontTable[first]).nrtf));
             }
 
             if (c.ColorTable.Count < 1)
@@ -1063,23 +1087,7 @@ namespace cyvera
             if (ps.PageSize.PageHeight != -1) { pp.pageHeight = ps.PageSize.PageHeight; }
             if (ps.PageSize.PageWidth != -1) { pp.pageWidth = ps.PageSize.PageWidth; }
 
-            // Width and height are swapped only when they disagree with the requested orientation.
-            // A page already in that orientation is left alone.
-            if (ps.PageOrientation.PageOrientation != (int)ePageOrientation.eDefault)
-            {
-                if (ps.PageOrientation.PageOrientation != (int)ePageOrientation.eLandscape && pp.pageWidth > pp.pageHeight)
-                {
-                    float tw = pp.pageWidth;
-                    pp.pageWidth = pp.pageHeight;
-                    pp.pageHeight = tw;
-                }
-                if (ps.PageOrientation.PageOrientation != (int)ePageOrientation.ePortrait && pp.pageWidth < pp.pageHeight)
-                {
-                    float tw = pp.pageWidth;
-                    pp.pageWidth = pp.pageHeight;
-                    pp.pageHeight = tw;
-                }
-            }
+            SetOrientation(pp, ps);
 
             // textWidth, textHeight and the starting position use the final page size and margins,
             // so they are computed after all overrides.
