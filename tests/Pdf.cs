@@ -44,7 +44,8 @@ namespace Tests
             Assert.True(start.Success, "no startxref at the end");
             int x = int.Parse(start.Groups[1].Value);
             Assert.True(pdf.Substring(x).StartsWith("xref"), "startxref does not point at xref");
-            var entries = Regex.Matches(pdf.Substring(x, pdf.IndexOf("trailer", x) - x), @"(\d{10}) (\d{5}) ([nf])");
+            // Each entry is 20 bytes: its end of line is two characters.
+            var entries = Regex.Matches(pdf.Substring(x, pdf.IndexOf("trailer", x) - x), @"(\d{10}) (\d{5}) ([nf])(\r\n| \r| \n)");
             Assert.Contains("/Size " + entries.Count, pdf.Substring(x));
             for (int i = 1; i < entries.Count; i++)
             {

@@ -172,6 +172,45 @@ namespace Tests
         }
 
         [Fact]
+        public void DocumentHeadersAndFootersHoldOnLaterPages()
+        {
+            var conv = new PdfMetamorphosis();
+            conv.TextStyle.Footer = "Own foot";
+            string pdf = conv.RtfToPdfConvertString(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}{\header \pard Doc head\par}{\footer \pard Doc foot\par}\f0 One\page Two}");
+            Assert.Equal(2, Regex(@"\(Doc head\) ?Tj", pdf));
+            Assert.Equal(2, Regex(@"\(Own foot \) ?Tj", pdf));
+
+            // A right-page header three lines deep reaches below the 18 pt top margin: the body
+            // starts below its last line on every page.
+            pdf = new PdfMetamorphosis().RtfToPdfConvertString(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\margt360\headery360{\headerr \pard H1\par H2\par H3\par}\f0 One\page Two}");
+            Assert.True(Y(pdf, "Two") < Y(pdf, "H3"), "the body overlaps the header");
+        }
+
+        [Fact]
+        public void StyleSheetFormattingReachesEachStyledParagraph()
+        {
+            string pdf = new PdfMetamorphosis().RtfToPdfConvertString(
+                @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}{\stylesheet{\s0 Normal;}{\s1\b\fs40 Heading 1;}}\paperw16838\paperh11906\pard\plain\s1 Big title\par\pard\plain\s0 Body\par}");
+
+            Assert.Equal("Helvetica-Bold", FontOf(pdf, "Big title"));
+            Assert.Contains("20.00 Tf", pdf);
+            Assert.Equal("Helvetica", FontOf(pdf, "Body"));
+            Assert.Contains("/MediaBox [0 0 841 595]", pdf);
+        }
+
+        [Fact]
+        public void RawAnsiBytesInAFileKeepTheirCodes()
+        {
+            string input = Path.Combine(Pdf.TempDir(), "caf.rtf");
+            File.WriteAllBytes(input, Encoding.GetEncoding(28591).GetBytes("{\\rtf1 caf\u00e9}"));
+            var conv = new PdfMetamorphosis();
+
+            Assert.Equal(0, conv.RtfToPdfConvertFile(input, input + ".pdf"));
+            Assert.Contains("(caf\u00e9) Tj", Pdf.Latin1(File.ReadAllBytes(input + ".pdf")));
+            Assert.Contains("(caf\u00e9) Tj", conv.RtfToPdfConvertFileToString(input));
+        }
+
+        [Fact]
         public void TrialStopsAfterTheCapWithItsNoticeOnTheLastPage()
         {
             string pdf = new PdfMetamorphosis().RtfToPdfConvertString(Pages(15));
@@ -204,6 +243,14 @@ namespace Tests
             var set = System.Text.RegularExpressions.Regex.Matches(pdf.Substring(0, at), @"/(F\d+) [\d.]+ Tf");
             string name = set[set.Count - 1].Groups[1].Value;
             return System.Text.RegularExpressions.Regex.Match(pdf, "/Name /" + name + @"\s*/BaseFont /([\w-]+)").Groups[1].Value;
+        }
+
+        /// <summary>The y of the text position set before the run is shown.</summary>
+        static double Y(string pdf, string run)
+        {
+            var m = System.Text.RegularExpressions.Regex.Match(pdf, @"1 0 0 1 [\d.]+ ([\d.]+) Tm\s*\(" + run + @"\) ?Tj");
+            Assert.True(m.Success, run + " is not shown");
+            return double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         static int Regex(string pattern, string s)

@@ -78,6 +78,8 @@ namespace Tests
             string dir = Pdf.TempDir();
             string source = MakePdf(dir, "report", "First page", "Second page", "Third page");
             var conv = new PdfMetamorphosis();
+            Directory.CreateDirectory(Path.Combine(dir, "out"));
+            File.WriteAllBytes(Path.Combine(dir, "out", "report-00002.pdf"), new byte[100000]);
 
             Assert.Equal(0, conv.PdfSplit(source, Path.Combine(dir, "out")));
 

@@ -112,9 +112,8 @@ namespace PrivovanSoft
 				// shorter PDF would leave the old file's tail bytes after the new end.
 				File.Delete(fileName);
 
-				FileStream fs = File.OpenWrite(fileName);
-				fs.Write(arByte, 0, arByte.Length);
-				fs.Close();  
+				using (FileStream fs = File.OpenWrite(fileName))
+					fs.Write(arByte, 0, arByte.Length);
 			}
 			catch (Exception e) 
 			{
@@ -136,9 +135,8 @@ namespace PrivovanSoft
 				{return 3;}
 				byte[] b = StringToByte(str);
 				File.Delete(fileName);
-				FileStream fs = File.OpenWrite(fileName);
-				fs.Write(b, 0, b.Length);
-				fs.Close(); 
+				using (FileStream fs = File.OpenWrite(fileName))
+					fs.Write(b, 0, b.Length);
 			}
 			catch (Exception e) 
 			{
@@ -188,9 +186,10 @@ namespace PrivovanSoft
 			try
 			{
 				FileInfo fi = new System.IO.FileInfo(inputFileName);
-				StreamReader sr = fi.OpenText();
-				s = sr.ReadToEnd();
-				sr.Close();
+				// Latin-1 gives each byte the char of the same value, so raw bytes above 127 reach
+				// the converter unchanged.
+				using (StreamReader sr = new StreamReader(fi.FullName, System.Text.Encoding.GetEncoding(28591)))
+					s = sr.ReadToEnd();
 			}
 			catch (Exception e) 
 			{
@@ -220,9 +219,10 @@ namespace PrivovanSoft
 			try
 			{
 				FileInfo fi = new FileInfo(inputFileName);
-				StreamReader sr = fi.OpenText();
-				s = sr.ReadToEnd();
-				sr.Close();
+				// Latin-1 gives each byte the char of the same value, so raw bytes above 127 reach
+				// the converter unchanged.
+				using (StreamReader sr = new StreamReader(fi.FullName, System.Text.Encoding.GetEncoding(28591)))
+					s = sr.ReadToEnd();
 			}
 			catch (Exception e) 
 			{
@@ -275,10 +275,11 @@ namespace PrivovanSoft
 			{
 				string FileName = Path.GetFileName(project.path);
 				// Page index 0 of "report.pdf" becomes "report-00001.pdf". Names are one-based and
-				// padded to five digits, and the match ignores case.
-				FileName = Regex.Replace(FileName, ".pdf", "-" + ((int)(i+1)).ToString("00000") + ".pdf", RegexOptions.IgnoreCase);
-				// The folder and file name are joined with a backslash.
-				PdfSplitterMerger pdfWrt = new PdfSplitterMerger(File.OpenWrite(OutputPath + @"\"  + FileName));
+				// padded to five digits, and take the place of the extension, whatever it is.
+				FileName = Path.GetFileNameWithoutExtension(FileName) + "-" + ((int)(i+1)).ToString("00000") + ".pdf";
+				// The folder and file name are joined with a backslash. An existing file is
+				// overwritten from its start and cut to the new length.
+				PdfSplitterMerger pdfWrt = new PdfSplitterMerger(File.Create(OutputPath + @"\"  + FileName));
 				pdfWrt.Add(File.OpenRead(project.path), new int[]{i});
 				pdfWrt.Finish();
 			}
@@ -304,6 +305,7 @@ namespace PrivovanSoft
 				catch(Exception e)
 				{
 					Except = e;
+					myOutputStream.Close();
 					return 1;
 				}
 				pdfMerge.Add(File.OpenRead(source.path), source.Pages);
@@ -331,6 +333,8 @@ namespace PrivovanSoft
 				stream = objResponse.GetResponseStream();
 				StreamReader sr = new StreamReader(stream);
 				HTML = sr.ReadToEnd();
+				sr.Close();
+				objResponse.Close();
 
 			}	
 			catch
@@ -356,9 +360,8 @@ namespace PrivovanSoft
 				if(!downloaded)
 				{
 					FileInfo fi = new FileInfo(inputFileName);
-					StreamReader sr = fi.OpenText();
-					s = sr.ReadToEnd();
-					sr.Close();
+					using (StreamReader sr = fi.OpenText())
+						s = sr.ReadToEnd();
 				}
 			}
 			catch (Exception e) 
@@ -419,9 +422,8 @@ namespace PrivovanSoft
 				if(!downloaded)
 				{
 					FileInfo fi = new FileInfo(inputFileName);
-					StreamReader sr = fi.OpenText();
-					s = sr.ReadToEnd();
-					sr.Close();
+					using (StreamReader sr = fi.OpenText())
+						s = sr.ReadToEnd();
 				}
 			}
 			catch (Exception e) 

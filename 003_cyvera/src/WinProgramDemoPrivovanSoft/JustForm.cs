@@ -114,6 +114,7 @@ namespace WinProgramDemoPrivovanSoft
 			float factor =horzRes/(horzSize*10); // convert mm to pixels
 			PointF[] points = new PointF[] 
 			{new PointF(size.Width*factor,size.Height*factor)};
+			g.PageUnit = pageUnit;
 			g.TransformPoints(CoordinateSpace.Page,CoordinateSpace.Device, points);
 			return new SizeF(points[0].X,points[0].Y);
 		}

@@ -279,10 +279,10 @@ namespace cyvera
             }
             else
             {
-                //Assigning Footers!
-                if (ts.Footer.Length > 0)
+                //Assigning Headers!
+                if (ts.Header.Length > 0)
                 {
-                    returnStr.Add(((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooter);
+                    returnStr.Add(((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamHeader);
                 }
                 else
                 {
@@ -298,10 +298,10 @@ namespace cyvera
                         }
                     }
                 }
-                //АssigningHeaders!
-                if (ts.Header.Length > 0)
+                //Assigning Footers!
+                if (ts.Footer.Length > 0)
                 {
-                    returnStr.Add(((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamHeader);
+                    returnStr.Add(((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooter);
                 }
                 else
                 {
@@ -389,7 +389,7 @@ namespace cyvera
             }
             else
             {
-                if (((HeaderFooterStruct)tf.HeaderFooter[sect]).streamHeader.len > 10)
+                if (((HeaderFooterStruct)tf.HeaderFooter[sect]).streamHeader.len > 10 || ((HeaderFooterStruct)tf.HeaderFooter[sect]).streamHeaderr.len > 10)
                 {
                     ret = ((HeaderFooterStruct)tf.HeaderFooter[sect]).addHeaderMargin;
                 }
@@ -781,10 +781,12 @@ namespace cyvera
                             arStyleByte.Add(b);
                             bs3.Clear();
 
-                            // After the style sheet, each "\s" reference that follows is expanded
-                            // in place by inserting that style's formatting before it. This way
-                            // the page parser sees the formatting directly.
-                            for (; i < end - 2; i++)
+                            // After the style sheet, each "\s" reference up to the end of the text
+                            // is expanded in place by inserting that style's formatting before it.
+                            // This way the page parser sees the formatting directly. The scan then
+                            // goes on from the style sheet's end over the expanded text.
+                            int afterStyleSheet = i;
+                            for (; i < posEndRtf - 2; i++)
                             {
                                 if (rtfByte[i] == 92 && rtfByte[i + 1] == 115 && rtfByte[i + 2] >= 48 && rtfByte[i + 2] <= 57)
                                 {
@@ -810,6 +812,8 @@ namespace cyvera
                             // Insertions shifted every group position after them, so the group
                             // table is rebuilt.
                             CutBracketsWrite(rtfByte, this.tf);
+                            i = afterStyleSheet;
+                            rtfEnd = posEndRtf;
                         }
                         #endregion
 

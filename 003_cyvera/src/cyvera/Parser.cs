@@ -2103,7 +2103,7 @@ namespace cyvera
 					float k;
 					if (keyWord[6] == '-')
 					{
-						k = -(float)(ReadInt(keyWord, 6)) / 20;
+						k = (float)(ReadInt(keyWord, 6)) / 20;
 					}
 					else
 					{
@@ -2929,6 +2929,7 @@ namespace cyvera
 					((ImgStruct)arImg[ImTmp]).heigth = (ImgTmp.Height);
 
 					ImgTmp.Save(MemoryImageFile2, ImageFormat.Jpeg);
+					ImgTmp.Dispose();
 				}
 				else
 				{
@@ -2938,7 +2939,8 @@ namespace cyvera
 				}
 
 
-				byte[] Array = MemoryImageFile2.GetBuffer();
+				ImgSrc.Dispose();
+				byte[] Array = MemoryImageFile2.ToArray();
 				((ImgStruct)arImg[ImTmp]).image.Clear();
 				((ImgStruct)arImg[ImTmp]).image = new ByteClass(Array.Length);
 				for (int i = 0; i < Array.Length; i++)
@@ -4420,7 +4422,7 @@ namespace cyvera
 						}
 					}
 					{ if (tf.maxUpAdd < ((PosStruct)tf.arUpDn[tf.arUpDn.Count - 1]).item) tf.maxUpAdd = ((PosStruct)tf.arUpDn[tf.arUpDn.Count - 1]).item; };
-					{ if (tf.maxDnAdd > ((PosStruct)tf.arFs[tf.arFs.Count - 1]).item) tf.maxDnAdd = ((PosStruct)tf.arUpDn[tf.arUpDn.Count - 1]).item; };
+					{ if (tf.maxDnAdd > ((PosStruct)tf.arUpDn[tf.arUpDn.Count - 1]).item) tf.maxDnAdd = ((PosStruct)tf.arUpDn[tf.arUpDn.Count - 1]).item; };
 					{ pp.curx += x; };
 					tf.widthIdle += x;
 					// Characters with a special meaning in PDF strings, and some others, are

@@ -87,7 +87,7 @@ namespace cyvera
             xrefwrite.Add("\r");
             // The fixed free-list head entry. With this line the entry count matches the count
             // written above.
-            xrefwrite.Add("0000000000 65535 f\r");
+            xrefwrite.Add("0000000000 65535 f\r\n");
 
             int i, j;
             for (j = 0; j < Items.Count; j++)
@@ -99,7 +99,7 @@ namespace cyvera
                     xrefwrite.Add("0");
                 }
                 xrefwrite.Add(ofs.ToString());
-                xrefwrite.Add(" 00000 n\r");
+                xrefwrite.Add(" 00000 n\r\n");
                 // The next object starts right after this one. For example, 15 plus a length of
                 // 120 gives 135 for the following entry. Each len must be the exact byte count of
                 // that object's ToBytes output.

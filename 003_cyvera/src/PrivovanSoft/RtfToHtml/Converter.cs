@@ -244,10 +244,8 @@ namespace PrivovanSoft.RtfToHtml
 				byte[] arByte = StringToByte(str);
 
 				File.Delete(fileName);
-				FileStream Fs=File.OpenWrite(fileName);
-
-				Fs.Write( arByte,0,arByte.Length);
-				Fs.Close();
+				using (FileStream Fs=File.OpenWrite(fileName))
+					Fs.Write( arByte,0,arByte.Length);
 
 			}
 			catch
@@ -315,6 +313,8 @@ namespace PrivovanSoft.RtfToHtml
 					
 
 				}
+				((PrivovanImage)arImages[i]).Img.Dispose();
+				((PrivovanImage)arImages[i]).ClearImage();
 			}	
 			return HtmlStr;
 		}
@@ -351,9 +351,8 @@ namespace PrivovanSoft.RtfToHtml
 			try
 			{
 				FileInfo fInfo = new FileInfo(inputFileName);
-				StreamReader sr = fInfo.OpenText();
-				inputString = sr.ReadToEnd();
-				sr.Close();
+				using (StreamReader sr = fInfo.OpenText())
+					inputString = sr.ReadToEnd();
 
 			}
 			catch
@@ -382,9 +381,8 @@ namespace PrivovanSoft.RtfToHtml
 			try
 			{
 				FileInfo fInfo = new FileInfo(inputFileName);
-				StreamReader sr = fInfo.OpenText();
-				inputString = sr.ReadToEnd();
-				sr.Close();
+				using (StreamReader sr = fInfo.OpenText())
+					inputString = sr.ReadToEnd();
 
 			}
 			catch
