@@ -4,7 +4,6 @@ using System.Collections;
 using System.Drawing;
 using System.IO;
 using System.Net;
-using System.Text.RegularExpressions;
 using System.Windows.Forms;
 namespace PrivovanSoft
 {

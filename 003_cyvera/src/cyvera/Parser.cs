@@ -2100,15 +2100,8 @@ namespace cyvera
 			{
 				if (tbl.view12 == 1 && tbl.flag == 1)
 				{
-					float k;
-					if (keyWord[6] == '-')
-					{
-						k = (float)(ReadInt(keyWord, 6)) / 20;
-					}
-					else
-					{
-						k = ((float)(ReadInt(keyWord, 6)) / 20);
-					}
+					// ReadInt reads the sign of a negative edge itself.
+					float k = (float)(ReadInt(keyWord, 6)) / 20;
 					// The edge is measured from the first cell's left edge. With the margin at 72,
 					// no \trleft, and \cellx2880: 72 + 144 = 216.
 					if (tbl.c == 0)
