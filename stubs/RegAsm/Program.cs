@@ -1,5 +1,5 @@
 // Stand-in for Windows' RegAsm.exe, which Mono lacks. It is copied into Mono's runtime folder,
-// where 001_UnRegisterNetAsCom and 002_RegisterNetAsCom look for it. There is no Windows
+// where UnRegisterNetAsCom and RegisterNetAsCom look for it. There is no Windows
 // registry here: "RegAsm /codebase ASSEMBLY /tlb:FILE" reads the assembly's public COM-visible
 // classes by reflection and writes their registration (class name, GUID, assembly, code base)
 // to the plain registry file registry.txt in the working folder, and a type library listing to
