@@ -10,11 +10,10 @@ namespace RegisterNetAsCom
     {
         static void Main(string[] args)
         {
-            /// Define filename and directory
+            /// Define file names
             string fileName = "PrivovanSoft.RtfToHtml.dll";
-            // This holds the type library file name, not a folder; being relative, the .tlb is
-            // written to the working folder.
-            string dir = Path.GetFileNameWithoutExtension(fileName) + ".tlb";
+            // Being relative, the .tlb is written to the working folder.
+            string tlbFileName = Path.GetFileNameWithoutExtension(fileName) + ".tlb";
 
             /// Define paths to exe files
             string RegAsmPath = RuntimeEnvironment.GetRuntimeDirectory();
@@ -40,7 +39,7 @@ namespace RegisterNetAsCom
             }
 
             /// Generation of parameters
-            string Arguments = "/codebase " + '\u0022' + CurrentPath + '\u0022' + " /tlb:" + dir;
+            string Arguments = "/codebase \"" + CurrentPath + "\"" + " /tlb:" + tlbFileName;
 
             /// Launch of processing with writing of conclusion in a window of the console
             Process proc = new Process();

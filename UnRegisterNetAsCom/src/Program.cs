@@ -12,20 +12,19 @@ namespace UnRegisterNetAsCom
             string assemblyName = "PrivovanSoft.RtfToHtml.dll";
             string tlbFileName = Path.GetFileNameWithoutExtension(assemblyName) + ".tlb";
 
-            string runtimeDirectory = RuntimeEnvironment.GetRuntimeDirectory();
-            string currentDirectory = Directory.GetCurrentDirectory();
-            // Both variables are reused as full file paths: the runtime folder becomes the
-            // RegAsm.exe path and the working folder becomes the assembly path. TrimEnd stops a
-            // trailing backslash from doubling.
-            runtimeDirectory = runtimeDirectory.TrimEnd('\\') + "\\RegAsm.exe";
-            currentDirectory = currentDirectory.TrimEnd('\\') + "\\" + assemblyName;
-            if (!File.Exists(currentDirectory))
+            string regAsmPath = RuntimeEnvironment.GetRuntimeDirectory();
+            string assemblyPath = Directory.GetCurrentDirectory();
+            // The runtime folder becomes the RegAsm.exe path and the working folder the assembly
+            // path. TrimEnd stops a trailing backslash from doubling.
+            regAsmPath = regAsmPath.TrimEnd('\\') + "\\RegAsm.exe";
+            assemblyPath = assemblyPath.TrimEnd('\\') + "\\" + assemblyName;
+            if (!File.Exists(assemblyPath))
             {
                 Console.Write("Can't find assembly " + assemblyName + ".");
                 return;
             }
 
-            if (!File.Exists(runtimeDirectory))
+            if (!File.Exists(regAsmPath))
             {
                 Console.Write("Can't find RegAsm.exe utility\n");
                return;
@@ -33,9 +32,9 @@ namespace UnRegisterNetAsCom
 
             // The assembly path is quoted so spaces survive; /u unregisters, and /tlb names the
             // type library after the assembly.
-            string commandlineArguments = "/u \"" + currentDirectory + "\"" + " /tlb:" + tlbFileName;
+            string commandlineArguments = "/u \"" + assemblyPath + "\"" + " /tlb:" + tlbFileName;
             // Started without waiting, so RegAsm's result is not checked here.
-            Process.Start(runtimeDirectory, commandlineArguments);
+            Process.Start(regAsmPath, commandlineArguments);
         }
     }
 }

@@ -275,7 +275,7 @@ namespace PrivovanSoft
 				string FileName = Path.GetFileName(project.path);
 				// Page index 0 of "report.pdf" becomes "report-00001.pdf". Names are one-based and
 				// padded to five digits, and take the place of the extension, whatever it is.
-				FileName = Path.GetFileNameWithoutExtension(FileName) + "-" + ((int)(i+1)).ToString("00000") + ".pdf";
+				FileName = Path.GetFileNameWithoutExtension(FileName) + "-" + (i+1).ToString("00000") + ".pdf";
 				// The folder and file name are joined with a backslash. An existing file is
 				// overwritten from its start and cut to the new length.
 				PdfSplitterMerger pdfWrt = new PdfSplitterMerger(File.Create(OutputPath + @"\"  + FileName));
@@ -374,11 +374,11 @@ namespace PrivovanSoft
 				h.PageFooter = HtmlOptions.Footer;
 				// Orientation 0 (Auto) leaves h untouched. Because h is reused, the orientation
 				// from an earlier call stays in force.
-				if(PageStyle.PageOrientation.PageOrientation == -1)
+				if(PageStyle.PageOrientation.PageOrientation == (int)ePageOrientation.Landscape)
 				{
 					h.PageOrientation = ePageOrientation.Landscape;
 				}
-				if(PageStyle.PageOrientation.PageOrientation == 1)
+				if(PageStyle.PageOrientation.PageOrientation == (int)ePageOrientation.Portrait)
 				{
 					h.PageOrientation = ePageOrientation.Portrait;
 				}
@@ -434,11 +434,11 @@ namespace PrivovanSoft
 			{
 				h.PageHeader = HtmlOptions.Header;
 				h.PageFooter = HtmlOptions.Footer;
-				if(PageStyle.PageOrientation.PageOrientation == -1)
+				if(PageStyle.PageOrientation.PageOrientation == (int)ePageOrientation.Landscape)
 				{
 					h.PageOrientation = ePageOrientation.Landscape;
 				}
-				if(PageStyle.PageOrientation.PageOrientation == 1)
+				if(PageStyle.PageOrientation.PageOrientation == (int)ePageOrientation.Portrait)
 				{
 					h.PageOrientation = ePageOrientation.Portrait;
 				}
@@ -463,11 +463,11 @@ namespace PrivovanSoft
 			{
 				h.PageHeader = HtmlOptions.Header;
 				h.PageFooter = HtmlOptions.Footer;
-				if(PageStyle.PageOrientation.PageOrientation == -1)
+				if(PageStyle.PageOrientation.PageOrientation == (int)ePageOrientation.Landscape)
 				{
 					h.PageOrientation = ePageOrientation.Landscape;
 				}
-				if(PageStyle.PageOrientation.PageOrientation == 1)
+				if(PageStyle.PageOrientation.PageOrientation == (int)ePageOrientation.Portrait)
 				{
 					h.PageOrientation = ePageOrientation.Portrait;
 				}
@@ -492,11 +492,11 @@ namespace PrivovanSoft
 			{
 				h.PageHeader = HtmlOptions.Header;
 				h.PageFooter = HtmlOptions.Footer;
-				if(PageStyle.PageOrientation.PageOrientation == -1)
+				if(PageStyle.PageOrientation.PageOrientation == (int)ePageOrientation.Landscape)
 				{
 					h.PageOrientation = ePageOrientation.Landscape;
 				}
-				if(PageStyle.PageOrientation.PageOrientation == 1)
+				if(PageStyle.PageOrientation.PageOrientation == (int)ePageOrientation.Portrait)
 				{
 					h.PageOrientation = ePageOrientation.Portrait;
 				}

@@ -44,23 +44,21 @@ namespace cyvera
 
 	    public ByteClass GetColorByNum(TextFormat tf)
         {
-            int numColorTable;
             // The colour in effect is the last entry pushed onto arColor; an empty arColor gives
             // index -1 and throws.
             int numColor = tf.arColor.Count - 1;
             int item = ((PosStruct)tf.arColor[numColor]).item;
             ByteClass s = new ByteClass();
 
-            numColorTable = item;
             // Components become 0..1 fractions with three decimals, so 255 gives "1.000" and 128
             // gives ".502"; the "#" leaves no leading zero.
             s.Add(string.Format("{0} {1} {2}",
-                                ((float)(((ColorOne)ColorTable[numColorTable]).r / 255.0)).ToString("#.000",
+                                ((float)(((ColorOne)ColorTable[item]).r / 255.0)).ToString("#.000",
                                                                                                     new
                                                                                                         CultureInfo(""))
-                                , ((float)(((ColorOne)ColorTable[numColorTable]).g / 255.0)).ToString("#.000",
+                                , ((float)(((ColorOne)ColorTable[item]).g / 255.0)).ToString("#.000",
                                                                                                       new CultureInfo(""))
-                                , ((float)(((ColorOne)ColorTable[numColorTable]).b / 255.0)).ToString("#.000",
+                                , ((float)(((ColorOne)ColorTable[item]).b / 255.0)).ToString("#.000",
                                                                                                       new CultureInfo(""))
                       ));
             return s;
@@ -72,19 +70,15 @@ namespace cyvera
 	    /// </summary>
 	    public ByteClass GetColorByNum(int numColor)    
         {
-            int numColorTable;
-            int item = numColor;
             ByteClass s = new ByteClass();
 
-            numColorTable = item;
-
             s.Add(string.Format("{0} {1} {2}",
-                                ((float)(((ColorOne)ColorTable[numColorTable]).r / 255.0)).ToString("#.000",
+                                ((float)(((ColorOne)ColorTable[numColor]).r / 255.0)).ToString("#.000",
                                                                                                     new
                                                                                                         CultureInfo(""))
-                                , ((float)(((ColorOne)ColorTable[numColorTable]).g / 255.0)).ToString("#.000",
+                                , ((float)(((ColorOne)ColorTable[numColor]).g / 255.0)).ToString("#.000",
                                                                                                       new CultureInfo(""))
-                                , ((float)(((ColorOne)ColorTable[numColorTable]).b / 255.0)).ToString("#.000",
+                                , ((float)(((ColorOne)ColorTable[numColor]).b / 255.0)).ToString("#.000",
                                                                                                       new CultureInfo(""))
                       ));
             
@@ -94,8 +88,6 @@ namespace cyvera
     public ByteClass GetColorByNum(int numColor, int shading)
     {
         float forColor;
-        int numColorTable;
-        int item;
 
         // An index one past the table end is pulled back to the last entry; any larger index still
         // goes out of range.
@@ -103,9 +95,6 @@ namespace cyvera
         {
             numColor--;
         }
-
-
-        item = numColor;
 
         ByteClass s = new ByteClass();
 
@@ -117,14 +106,11 @@ namespace cyvera
             forColor = 1 - forColor;
         }
 
-        numColorTable = item;
-
-
         // A black table entry is treated as white scaled by the shading factor, so shaded black
         // comes out as grey, never as pure black.
-        if( (((ColorOne)ColorTable[numColorTable]).r ==0) && 
-            (((ColorOne)ColorTable[numColorTable]).g ==0) && 
-            (((ColorOne)ColorTable[numColorTable]).b ==0 ))
+        if( (((ColorOne)ColorTable[numColor]).r ==0) && 
+            (((ColorOne)ColorTable[numColor]).g ==0) && 
+            (((ColorOne)ColorTable[numColor]).b ==0 ))
         {
             s.Add(string.Format("{0} {1} {2}",
                               (1f * forColor).ToString("#.000", new CultureInfo("")), 
@@ -134,11 +120,11 @@ namespace cyvera
         else
         {
             s.Add(string.Format("{0} {1} {2}",
-                   ((float)(((ColorOne)ColorTable[numColorTable]).r / 255.0) * forColor).ToString("#.000",
+                   ((float)(((ColorOne)ColorTable[numColor]).r / 255.0) * forColor).ToString("#.000",
                                                                                        new CultureInfo("")),
-                   ((float)(((ColorOne)ColorTable[numColorTable]).g / 255.0) * forColor).ToString("#.000",
+                   ((float)(((ColorOne)ColorTable[numColor]).g / 255.0) * forColor).ToString("#.000",
                                                                                        new CultureInfo("")),
-                   ((float)(((ColorOne)ColorTable[numColorTable]).b / 255.0) * forColor).ToString("#.000",
+                   ((float)(((ColorOne)ColorTable[numColor]).b / 255.0) * forColor).ToString("#.000",
                                                                                        new CultureInfo(""))));
         }
         return s;

@@ -204,7 +204,7 @@ namespace cyvera
         {
             // When no entry has this document font number, the new style variant falls back to the
             // name Helvetica.
-            ByteClass name = new ByteClass(200); ;
+            ByteClass name = new ByteClass(200);
             name.Add("Helvetica");
 
             i = 0;

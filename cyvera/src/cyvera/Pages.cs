@@ -153,7 +153,6 @@ namespace cyvera
             ByteClass ss = new ByteClass();
             bool stop = false;
             int i2 = 0;
-            i2 = 0;
 
             while (pos < rtfByte.Length)
             {
@@ -339,9 +338,9 @@ namespace cyvera
                     returnStr.Add(" Tf");
                     returnStr.Add("\r");
                     returnStr.Add("1 0 0 1 ");
-                    returnStr.Add(((HeaderFooterStruct)tf.HeaderFooter[sect]).pgnCyrX.ToString("#.000", new CultureInfo("")));
+                    returnStr.Add(((HeaderFooterStruct)tf.HeaderFooter[sect]).pgnCurX.ToString("#.000", new CultureInfo("")));
                     returnStr.Add(" ");
-                    returnStr.Add(((HeaderFooterStruct)tf.HeaderFooter[sect]).pgnCyrY.ToString("#.000", new CultureInfo("")));
+                    returnStr.Add(((HeaderFooterStruct)tf.HeaderFooter[sect]).pgnCurY.ToString("#.000", new CultureInfo("")));
                     returnStr.Add(" Tm");
                     returnStr.Add("\r");
                     returnStr.Add("(");
@@ -573,22 +572,22 @@ namespace cyvera
         /// </summary>
         private int ReadInt(byte[] rtfByte, ref int PosStringRtf) //convert the text into an integer
         {
-            int kg = 0;
-            int nekaf = 0;
+            int i = 0;
+            int value = 0;
             if (PosStringRtf < 0 || PosStringRtf >= rtfByte.Length) { return -1; }
-            if (rtfByte[PosStringRtf + kg] < 48 || rtfByte[PosStringRtf + kg] > 57) { return -1; }
-            while (PosStringRtf + kg < rtfByte.Length)
+            if (rtfByte[PosStringRtf + i] < 48 || rtfByte[PosStringRtf + i] > 57) { return -1; }
+            while (PosStringRtf + i < rtfByte.Length)
             {
-                if (rtfByte[PosStringRtf + kg] < 48 || rtfByte[PosStringRtf + kg] > 57)
+                if (rtfByte[PosStringRtf + i] < 48 || rtfByte[PosStringRtf + i] > 57)
                 {
                     break;
                 }
-                nekaf *= 10;
-                nekaf = nekaf + rtfByte[PosStringRtf + kg] - 48;
-                kg++;
+                value *= 10;
+                value = value + rtfByte[PosStringRtf + i] - 48;
+                i++;
             }
-            PosStringRtf = PosStringRtf + kg - 1;
-            return nekaf;
+            PosStringRtf = PosStringRtf + i - 1;
+            return value;
         }
 
         /// <summary>
@@ -692,10 +691,10 @@ namespace cyvera
             int rtfEnd = posEndRtf;
             // The same buffer is reused for several font names and cleared after each AddFont, so
             // AddFont must not keep a reference to it.
-            ByteClass helveticabl = new ByteClass(20);
-            helveticabl.Add("Times");
-            f.AddFont(xref, -2007, helveticabl);
-            helveticabl.Clear();
+            ByteClass fontName = new ByteClass(20);
+            fontName.Add("Times");
+            f.AddFont(xref, -2007, fontName);
+            fontName.Clear();
 
 
             if (ts.InputFormat.InputFormat == (int)eInputFormat.RTF)
@@ -735,8 +734,8 @@ namespace cyvera
                                     {
                                         if (bs2.b[1] == 115 && bs2.b[2] >= 48 && bs2.b[2] <= 57)
                                         {
-                                            int xcd = 2;
-                                            arStyleNum.Add(ReadInt(bs2.b, ref xcd));
+                                            int posNum = 2;
+                                            arStyleNum.Add(ReadInt(bs2.b, ref posNum));
                                             bs2.Clear();
                                         }
                                         else
@@ -752,12 +751,12 @@ namespace cyvera
                                         // stay index-aligned.
                                         if (bs2.b[1] == 115 && bs2.b[2] >= 48 && bs2.b[2] <= 57)
                                         {
-                                            int xcd = 2;
+                                            int posNum = 2;
                                             ByteClass b1 = new ByteClass(bs3.len + 1);
                                             b1.Add(bs3);
                                             arStyleByte.Add(b1);
                                             bs3.Clear();
-                                            arStyleNum.Add(ReadInt(bs2.b, ref xcd));
+                                            arStyleNum.Add(ReadInt(bs2.b, ref posNum));
                                             continue;
                                         }
                                         else
@@ -790,8 +789,8 @@ namespace cyvera
                             {
                                 if (rtfByte[i] == 92 && rtfByte[i + 1] == 115 && rtfByte[i + 2] >= 48 && rtfByte[i + 2] <= 57)
                                 {
-                                    int xcd = i + 2;
-                                    int numInStyle = ReadInt(rtfByte, ref xcd);
+                                    int posNum = i + 2;
+                                    int numInStyle = ReadInt(rtfByte, ref posNum);
                                     int numInArrayStyle = GetNumInArrayStyle(numInStyle, arStyleNum);
 
                                     if (numInArrayStyle != -1)
@@ -802,7 +801,7 @@ namespace cyvera
                                     // Both the scan position and the end of text move by the
                                     // inserted length, so later references and the end bound still
                                     // point at the same content.
-                                    this.tf.posRtf = xcd;
+                                    this.tf.posRtf = posNum;
                                     int add = numInArrayStyle != -1 ? ((ByteClass)arStyleByte[numInArrayStyle]).len : 0;
                                     i = i + add;
                                     posEndRtf = posEndRtf + add;
@@ -827,7 +826,7 @@ namespace cyvera
                                 if (i + 3 < rtfByte.Length && rtfByte[i + 1] == 92 && rtfByte[i + 2] == 102 && TestCloseWord(rtfByte[i + 3]))
                                 {
                                     i = i + 3;
-                                    int nfance = ReadInt(rtfByte, ref i);
+                                    int fontNum = ReadInt(rtfByte, ref i);
                                     i++;
                                     int end1 = CutBrackets(this.tf, i);
                                     ByteClass str = new ByteClass(200);
@@ -861,7 +860,7 @@ namespace cyvera
                                         }
 
                                     }
-                                    f.AddFont(xref, nfance, str);
+                                    f.AddFont(xref, fontNum, str);
                                 }
                             }
                             continue;
@@ -999,40 +998,39 @@ namespace cyvera
             }
 
             // This reuses the now-empty name buffer for a font registered with the number -1.
-            ByteClass zapfdingbats = helveticabl;
-            zapfdingbats.Add("ZapfDingbats");
-            f.AddFont(xref, -1, zapfdingbats);
-            zapfdingbats.Clear();
+            fontName.Add("ZapfDingbats");
+            f.AddFont(xref, -1, fontName);
+            fontName.Clear();
 
             // A font chosen by the caller replaces font slot 0 and applies to the whole buffer.
             if (ts.FontFace.FontFace != -1)
             {
-                if (ts.FontFace.FontFace == (int)eFontFace.Courier) { zapfdingbats.Add("Courier"); }
-                if (ts.FontFace.FontFace == (int)eFontFace.Arial) { zapfdingbats.Add("Helvetica"); }
-                if (ts.FontFace.FontFace == (int)eFontFace.TimesNewRoman) { zapfdingbats.Add("Times-Roman"); }
-                if (ts.FontFace.FontFace == (int)eFontFace.CourierB) { zapfdingbats.Add("Courier-Bold"); }
-                if (ts.FontFace.FontFace == (int)eFontFace.CourierI) { zapfdingbats.Add("Courier-Oblique"); }
-                if (ts.FontFace.FontFace == (int)eFontFace.CourierBI) { zapfdingbats.Add("Courier-BoldOblique"); }
-                if (ts.FontFace.FontFace == (int)eFontFace.ArialB) { zapfdingbats.Add("Helvetica-Bold"); }
-                if (ts.FontFace.FontFace == (int)eFontFace.ArialI) { zapfdingbats.Add("Helvetica-Oblique"); }
-                if (ts.FontFace.FontFace == (int)eFontFace.ArialBI) { zapfdingbats.Add("Helvetica-BoldOblique"); }
-                if (ts.FontFace.FontFace == (int)eFontFace.TimesNewRomanB) { zapfdingbats.Add("Times-Bold"); }
-                if (ts.FontFace.FontFace == (int)eFontFace.TimesNewRomanI) { zapfdingbats.Add("Times-Italic"); }
-                if (ts.FontFace.FontFace == (int)eFontFace.TimesNewRomanBI) { zapfdingbats.Add("Times-BoldItalic"); }
-                if (ts.FontFace.FontFace == (int)eFontFace.Symbol) { zapfdingbats.Add("Symbol"); }
-                if (ts.FontFace.FontFace == (int)eFontFace.ZapfDingbats) { zapfdingbats.Add("ZapfDingbats"); }
-                f.AddFont(xref, 0, zapfdingbats);
+                if (ts.FontFace.FontFace == (int)eFontFace.Courier) { fontName.Add("Courier"); }
+                if (ts.FontFace.FontFace == (int)eFontFace.Arial) { fontName.Add("Helvetica"); }
+                if (ts.FontFace.FontFace == (int)eFontFace.TimesNewRoman) { fontName.Add("Times-Roman"); }
+                if (ts.FontFace.FontFace == (int)eFontFace.CourierB) { fontName.Add("Courier-Bold"); }
+                if (ts.FontFace.FontFace == (int)eFontFace.CourierI) { fontName.Add("Courier-Oblique"); }
+                if (ts.FontFace.FontFace == (int)eFontFace.CourierBI) { fontName.Add("Courier-BoldOblique"); }
+                if (ts.FontFace.FontFace == (int)eFontFace.ArialB) { fontName.Add("Helvetica-Bold"); }
+                if (ts.FontFace.FontFace == (int)eFontFace.ArialI) { fontName.Add("Helvetica-Oblique"); }
+                if (ts.FontFace.FontFace == (int)eFontFace.ArialBI) { fontName.Add("Helvetica-BoldOblique"); }
+                if (ts.FontFace.FontFace == (int)eFontFace.TimesNewRomanB) { fontName.Add("Times-Bold"); }
+                if (ts.FontFace.FontFace == (int)eFontFace.TimesNewRomanI) { fontName.Add("Times-Italic"); }
+                if (ts.FontFace.FontFace == (int)eFontFace.TimesNewRomanBI) { fontName.Add("Times-BoldItalic"); }
+                if (ts.FontFace.FontFace == (int)eFontFace.Symbol) { fontName.Add("Symbol"); }
+                if (ts.FontFace.FontFace == (int)eFontFace.ZapfDingbats) { fontName.Add("ZapfDingbats"); }
+                f.AddFont(xref, 0, fontName);
                 this.tf.arFont.Add(new PosStruct(0, rtfByte.Length, ((FontOne)f.FontTable[f.FontTable.Count - 1]).nrtf));
             }
             else
             {
-                zapfdingbats.Add("Helvetica");
+                fontName.Add("Helvetica");
                 // Slot 0 gets Helvetica only when the document declared no fonts. Otherwise the
                 // document's first font, after the trial notice's Times, is the default.
                 int first = f.FontTable.Count < 3 ? 2 : 1;
                 if (f.FontTable.Count < 3)
                 {
-                    f.AddFont(xref, 0, zapfdingbats);
+                    f.AddFont(xref, 0, fontName);
                 }
                 this.tf.arFont.Add(new PosStruct(0, rtfByte.Length, ((FontOne)f.FontTable[first]).nrtf));
             }
@@ -1128,10 +1126,10 @@ namespace cyvera
 
                     if (rtfByte[i + 1] == 112 && rtfByte[i + 2] == 103 && rtfByte[i + 3] == 110 && rtfByte[i + 4] == 115 && rtfByte[i + 5] == 116 && rtfByte[i + 6] == 97 && rtfByte[i + 7] == 114 && rtfByte[i + 8] == 116 && TestCloseWord(rtfByte[i + 9]))
                     {
-                        int fds = i + 9;
+                        int posNum = i + 9;
                         // The page-number start value is added to the zero-based page index when
                         // numbers are printed.
-                        tf.pgnStart = ReadInt(rtfByte, ref fds);
+                        tf.pgnStart = ReadInt(rtfByte, ref posNum);
                     }
 
 
@@ -1180,8 +1178,8 @@ namespace cyvera
                         if (tf2.shpPosMinPos != 100000 && tf2.shpPosMinPos < pp2.cury) { ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).addHeaderMargin = pp.pageHeight - pp.pageMarginTop - tf2.shpPosMinPos; }
 
                         this.tf.posNumPages = tf2.posNumPages;
-                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCyrX = tf2.pgnCyrX;
-                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCyrY = tf2.pgnCyrY;
+                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurX = tf2.pgnCurX;
+                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurY = tf2.pgnCurY;
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnSize = tf2.pgnSize;
                     }
 
@@ -1206,8 +1204,8 @@ namespace cyvera
                         if (pp2.cury < pp.pageHeight - pp.pageMarginTop) { ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).addHeaderMargin = pp.pageHeight - pp.pageMarginTop - pp2.cury; }
                         else { ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).addHeaderMargin = 0; }
                         this.tf.posNumPages = tf2.posNumPages;
-                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCyrX = tf2.pgnCyrX;
-                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCyrY = tf2.pgnCyrY;
+                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurX = tf2.pgnCurX;
+                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurY = tf2.pgnCurY;
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnSize = tf2.pgnSize;
                     }
 
@@ -1232,8 +1230,8 @@ namespace cyvera
                         else { ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).addHeaderfMargin = 0; }
 
                         this.tf.posNumPages = tf2.posNumPages;
-                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCyrX = tf2.pgnCyrX;
-                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCyrY = tf2.pgnCyrY;
+                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurX = tf2.pgnCurX;
+                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurY = tf2.pgnCurY;
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnSize = tf2.pgnSize;
                     }
 
@@ -1252,7 +1250,7 @@ namespace cyvera
 
                         tf2.getParamParagraph = true;
                         block5.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, end, ts, ps, new Table());
-                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCyrX = tf2.pgnCyrX;
+                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurX = tf2.pgnCurX;
                         this.tf.posNumPages = tf2.posNumPages;
                         // The footer is parsed twice. The first pass, from the top, only measures
                         // its height ch. The second draws it at ch plus the footer distance above
@@ -1278,7 +1276,7 @@ namespace cyvera
                         block5.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, end, ts, ps, new Table());
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooter.Clear();
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooter.Add(block5.toStream);
-                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCyrY = tf2.pgnCyrY;
+                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurY = tf2.pgnCurY;
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnSize = tf2.pgnSize;
                     }
 
@@ -1297,7 +1295,7 @@ namespace cyvera
                         if (TestCloseWord(rtfByte[tf2.posRtf + 1])) { tf2.posRtf++; }
                         block5.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, end, ts, ps, new Table());
                         this.tf.posNumPages = tf2.posNumPages;
-                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCyrX = tf2.pgnCyrX;
+                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurX = tf2.pgnCurX;
                         float ch = pp.pageHeight - pp.pageMarginTop - pp2.cury;
                         block5.toStream.Clear();
                         tf2.TextFormatCopy(this.tf);
@@ -1315,7 +1313,7 @@ namespace cyvera
                         block5.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, end, ts, ps, new Table());
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooterr.Clear();
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooterr.Add(block5.toStream);
-                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCyrY = tf2.pgnCyrY;
+                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurY = tf2.pgnCurY;
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnSize = tf2.pgnSize;
                     }
 
@@ -1337,7 +1335,7 @@ namespace cyvera
 
                         block5.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, end, ts, ps, new Table());
                         this.tf.posNumPages = tf2.posNumPages;
-                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCyrX = tf2.pgnCyrX;
+                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurX = tf2.pgnCurX;
                         float ch = pp.pageHeight - pp2.cury;
                         block5.toStream.Clear();
                         tf2.TextFormatCopy(this.tf);
@@ -1356,7 +1354,7 @@ namespace cyvera
                         block5.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, end, ts, ps, new Table());
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooterf.Clear();
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooterf.Add(block5.toStream);
-                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCyrY = tf2.pgnCyrY;
+                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurY = tf2.pgnCurY;
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnSize = tf2.pgnSize;
                     }
 
@@ -1403,8 +1401,8 @@ namespace cyvera
                 if (tf2.shpPosMinPos != 100000 && tf2.shpPosMinPos < pp2.cury) { ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).addHeaderMargin = pp.pageHeight - pp.pageMarginTop - tf2.shpPosMinPos; }
 
                 this.tf.posNumPages = tf2.posNumPages;
-                ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCyrX = tf2.pgnCyrX;
-                ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCyrY = tf2.pgnCyrY;
+                ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurX = tf2.pgnCurX;
+                ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurY = tf2.pgnCurY;
                 ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnSize = tf2.pgnSize;
             }
             #endregion
@@ -1432,7 +1430,7 @@ namespace cyvera
 
                     block5.Parse(xref, footx.b, f, c, this.imgDriver, pp2, tf2, ts.Footer.Length + 2, ts, ps, new Table());
                 }
-                ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCyrX = tf2.pgnCyrX;
+                ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurX = tf2.pgnCurX;
                 this.tf.posNumPages = tf2.posNumPages;
                 float ch = pp.pageHeight - pp.pageMarginTop - pp2.cury;
                 block5.toStream.Clear();
@@ -1461,7 +1459,7 @@ namespace cyvera
 
                 ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooter.Clear();
                 ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooter.Add(block5.toStream);
-                ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCyrY = tf2.pgnCyrY;
+                ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurY = tf2.pgnCurY;
                 ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnSize = tf2.pgnSize;
             }
             #endregion

@@ -32,7 +32,7 @@ namespace cyvera
 		/// copied to and from tbls.
 		/// </summary>
 		public Table tbl;                       // Dimension table
-		private Table tblsecond_votjopa_togdabudemsohranyati;			// Dimensions table in second time view
+		private Table tblSecondView;			// Dimensions table in second time view
 		/// <summary>
 		/// Snapshot of tbl taken before the measuring pass of each line. The output pass restores
 		/// tbl from it, so both passes start from the same table state.
@@ -698,7 +698,7 @@ namespace cyvera
 			{
 				// Super- and subscript text is drawn at the size divided by 1.6. A 12 pt run
 				// becomes 7.5 pt.
-				Stream.Add((((float)(((PosStruct)tf.arFs[tf.arFs.Count - 1]).item)) /((float)1.6)).ToString("#.00", new CultureInfo("")));
+				Stream.Add((((PosStruct)tf.arFs[tf.arFs.Count - 1]).item / 1.6f).ToString("#.00", new CultureInfo("")));
 			}
 			else
 			{
@@ -1140,14 +1140,14 @@ namespace cyvera
 											}
 										}
 									}
-									tf.pgnCyrX = pp.curx;
-									tf.pgnCyrY = pp.cury - AddHeigthLine(tf);
+									tf.pgnCurX = pp.curx;
+									tf.pgnCurY = pp.cury - AddHeigthLine(tf);
 									tf.pgnSize = ((PosStruct)tf.arFs[tf.arFs.Count - 1]).item;
 									tf.pgnFont = ((FontOne)f.GetFontByNum(xref, tf)).npdf;
 									// On this pass no digits are written. Room for two digits is
 									// reserved, and the position, size and font are stored for
 									// later use.
-									pp.curx += ((float)2) * (AddPosX_Width(48, tf));
+									pp.curx += 2 * AddPosX_Width(48, tf);
 								}
 								else
 								{
@@ -2652,9 +2652,7 @@ namespace cyvera
 		/// <returns></returns>
 		public int ReadHex(byte[] _rtfByte, int PosStringRtf, int kolChar)
 		{
-			int Pos = PosStringRtf;
-			Pos = ReadHex(_rtfByte, ref Pos, kolChar);
-			return Pos;
+			return ReadHex(_rtfByte, ref PosStringRtf, kolChar);
 		}
 
 
@@ -2718,9 +2716,7 @@ namespace cyvera
 		/// <returns></returns>
 		public int ReadInt(byte[] _rtfByte, int PosStringRtf)
 		{
-			int Pos2 = PosStringRtf;
-			Pos2 = ReadInt(_rtfByte, ref Pos2);
-			return Pos2;
+			return ReadInt(_rtfByte, ref PosStringRtf);
 		}
 
 
@@ -3057,7 +3053,7 @@ namespace cyvera
 						float dy = -((ColorBkStruct)tf.arColorBk2[i]).dposy;
 						// The box is stretched below the text: add is 10% of its height. At 12 pt,
 						// y drops by 0.132 and the height grows by 0.828.
-						add = (add) + (((float)(0.1)) * (dy));
+						add = add + 0.1f * dy;
 						Buffer.Add(c.GetColorByNum(((ColorBkStruct)tf.arColorBk2[i]).color));
 						Buffer.Add(" rg ");
 						Buffer.Add(c.GetColorByNum(((ColorBkStruct)tf.arColorBk2[i]).color));
@@ -3103,7 +3099,7 @@ namespace cyvera
 					{
 						float add = 0;
 						float dy = -((ColorBkStruct)tf.arColorBk[i]).dposy;
-						add = (add) + (((float)(0.1)) * (dy));
+						add = add + 0.1f * dy;
 						Buffer.Add(c.GetColorByNum(((ColorBkStruct)tf.arColorBk[i]).color));
 						Buffer.Add(" rg ");
 						Buffer.Add(c.GetColorByNum(((ColorBkStruct)tf.arColorBk[i]).color));
@@ -3625,7 +3621,7 @@ namespace cyvera
 			eRtfKeyWordType o = eRtfKeyWordType.RtfUnknownControlWord;
 			// posRtf normally points at the last byte already used, so it is moved forward unless
 			// it is on a backslash. Plain text at position 0 has nothing used yet.
-			if (ts.InputFormat.InputFormat == 0x02)
+			if (ts.InputFormat.InputFormat == (int)eInputFormat.Text)
 			{
 				if (tf.posRtf == 0)
 				{ }
@@ -3665,7 +3661,7 @@ namespace cyvera
 
 			for (; tf.posRtf < posEnd; ++tf.posRtf)
 			{
-				if (ts.InputFormat.InputFormat == 0x01)
+				if (ts.InputFormat.InputFormat == (int)eInputFormat.RTF)
 				{
 					if (rtfByte[tf.posRtf] == 0x5C)
 					{
@@ -3880,7 +3876,7 @@ namespace cyvera
 
 					// At a closing brace every attribute scoped to the group ends. Entries whose
 					// end is at or before this byte are removed from each stack.
-					if (ts.InputFormat.InputFormat == 0x01 && rtfByte[tf.posRtf] == '}' && !symHexFlag && !symFlag && !tf.endLine && !tf.endLinePar)
+					if (ts.InputFormat.InputFormat == (int)eInputFormat.RTF && rtfByte[tf.posRtf] == '}' && !symHexFlag && !symFlag && !tf.endLine && !tf.endLinePar)
 					{ 
 						if (tf.headerFooterWrite > tf.posRtf)
 						{
@@ -4089,7 +4085,7 @@ namespace cyvera
 						continue;
 					}
 
-					if (ts.InputFormat.InputFormat == 0x01 && ((PosStruct)tf.arV[tf.arV.Count - 1]).item == 0)
+					if (ts.InputFormat.InputFormat == (int)eInputFormat.RTF && ((PosStruct)tf.arV[tf.arV.Count - 1]).item == 0)
 					{
 						if (((PosStruct)tf.arV[tf.arV.Count - 1]).epos > tf.posRtf)
 						{
@@ -4105,7 +4101,7 @@ namespace cyvera
 					
 					}
 
-					if (ts.InputFormat.InputFormat == 0x01)
+					if (ts.InputFormat.InputFormat == (int)eInputFormat.RTF)
 					{
 						// A form feed byte in the input forces a page break.
 						if (rtfByte[tf.posRtf] == 0x0c || rtfByte[tf.posRtf - 1] == 0x0c)
@@ -4115,7 +4111,7 @@ namespace cyvera
 							tf.endLine = true;
 							tf.endLineLine = true;
 						}
-						else if (ts.InputFormat.InputFormat == 0x01 && (rtfByte[tf.posRtf] == 0x0d || rtfByte[tf.posRtf] == 0x0a || rtfByte[tf.posRtf] == 0x0))
+						else if (ts.InputFormat.InputFormat == (int)eInputFormat.RTF && (rtfByte[tf.posRtf] == 0x0d || rtfByte[tf.posRtf] == 0x0a || rtfByte[tf.posRtf] == 0x0))
 						{
 							continue;
 						}
@@ -4127,7 +4123,7 @@ namespace cyvera
 					}
 				}
 
-				else if (ts.InputFormat.InputFormat == 0x02)
+				else if (ts.InputFormat.InputFormat == (int)eInputFormat.Text)
 				{
 					// In plain-text input, each line break ends a paragraph. A CR LF pair is taken
 					// as one break.
@@ -4303,11 +4299,11 @@ namespace cyvera
 						}
 						else
 						{
-							x = AddPosX_Width((byte)(rtfByte[tf.posRtf]), tf);
+							x = AddPosX_Width(rtfByte[tf.posRtf], tf);
 						}
 						if (((PosStruct)tf.arSuperSub[tf.arSuperSub.Count - 1]).item != 1)
 						{
-							{ x = x / ((float)(1.6)); };
+							{ x = x / 1.6f; };
 						}
 					}
 					if ((rtfByte[tf.posRtf] != ' ') || (ReadHex(k2, 2, 2) != ' '))
@@ -4552,8 +4548,8 @@ namespace cyvera
 		public float AddHeigthLine(TextFormat tf)
 		{
 			float AddHeigthLine = (0);
-			AddHeigthLine += (((float)1.29) * (tf.lineSpacing > 0 ?
-				tf.maxHeigthLine * ((float)0 + tf.lineSpacing) / (float)1.29 * (float)1.1 : 0 - tf.lineSpacing / (float)1.29));
+			AddHeigthLine += (1.29f * (tf.lineSpacing > 0 ?
+				tf.maxHeigthLine * tf.lineSpacing / 1.29f * 1.1f : 0 - tf.lineSpacing / 1.29f));
 			AddHeigthLine += -tf.maxDnAdd;
 			AddHeigthLine += tf.maxUpAdd;
 			return AddHeigthLine;
@@ -4584,7 +4580,7 @@ namespace cyvera
 
 			toStream.Clear();
 			tbl = new Table();
-			tblsecond_votjopa_togdabudemsohranyati = new Table();
+			tblSecondView = new Table();
 			tbls = new Table();
 
 			tf.endPage = false;
@@ -4725,9 +4721,9 @@ namespace cyvera
 				tbl.view12 = 2;
 				int vs = tbls.r;
 				tbl.TableCopy(tbls);
-				if (tbl.arTrow.Count >= tblsecond_votjopa_togdabudemsohranyati.arTrow.Count)
+				if (tbl.arTrow.Count >= tblSecondView.arTrow.Count)
 				{
-					tbl.TableCopy(tblsecond_votjopa_togdabudemsohranyati);
+					tbl.TableCopy(tblSecondView);
 				}
 				tbl.r = vs;
 
@@ -4760,7 +4756,7 @@ namespace cyvera
 					{
 						if (!ltf.endLinePar)
 						{
-							tf.spaceWidth = (float)((float)(lpp.pageWidth - lpp.pageMarginRight - ltf.pageRi - (lpp.curx) + ltf.widthIdle) / (float)(ltf.spaceWidth));
+							tf.spaceWidth = (lpp.pageWidth - lpp.pageMarginRight - ltf.pageRi - lpp.curx + ltf.widthIdle) / ltf.spaceWidth;
 						}
 					}
 					if (ltf.endLinePar)

@@ -60,8 +60,8 @@ namespace cyvera
         /// Page-number placement values carried with this header/footer set. The copy constructor
         /// copies them along with the rest.
         /// </summary>
-        public float pgnCyrX;
-        public float pgnCyrY;
+        public float pgnCurX;
+        public float pgnCurY;
         public int pgnSize;
         /// <summary>
         /// sect
@@ -80,7 +80,7 @@ namespace cyvera
             streamHeaderr = new ByteClass(8);
             streamFooterr = new ByteClass(8);
             // Both default to 26. The first-page and other-page margin additions start at 0.
-            // pgnCyrX, pgnCyrY and pgnSize are left at the language default of 0.
+            // pgnCurX, pgnCurY and pgnSize are left at the language default of 0.
             posHeaderY = 26;
             posFooterY = 26;
             addHeaderMargin = 0;
@@ -116,8 +116,8 @@ namespace cyvera
             addFooterMargin = hf.addFooterMargin;
             addHeaderfMargin = hf.addHeaderfMargin;
             addFooterfMargin = hf.addFooterfMargin;
-            pgnCyrX = hf.pgnCyrX;
-            pgnCyrY = hf.pgnCyrY;
+            pgnCurX = hf.pgnCurX;
+            pgnCurY = hf.pgnCurY;
             pgnSize = hf.pgnSize;
             sect = hf.sect;
         
@@ -476,8 +476,8 @@ namespace cyvera
         /// номер страницы с которой пойдет нумерация
         /// </summary>
         public int pgnStart;
-        public float pgnCyrX;
-        public float pgnCyrY;
+        public float pgnCurX;
+        public float pgnCurY;
         public int pgnSize;
         /// <summary>
         /// font page number
@@ -588,8 +588,8 @@ namespace cyvera
             isemb = false;
             // Page numbering starts at 1 unless the document sets another start.
             pgnStart = 1;
-            pgnCyrX = 0;
-            pgnCyrY = 0;
+            pgnCurX = 0;
+            pgnCurY = 0;
             pgnSize = 0;
             pgnCurNumber = 0;
             pgnAlignment = 1;
@@ -837,8 +837,8 @@ namespace cyvera
             // pgnTitle, pgnAlignment, arPosNumPages' parallel fields and errors are not assigned
             // here, so the target keeps its own values for those.
             pgnStart = tf.pgnStart;
-            pgnCyrX = tf.pgnCyrX;
-            pgnCyrY = tf.pgnCyrY;
+            pgnCurX = tf.pgnCurX;
+            pgnCurY = tf.pgnCurY;
             pgnSize = tf.pgnSize;
             pgnFont = tf.pgnFont;
             pgnCurNumber = tf.pgnCurNumber;
