@@ -28,7 +28,6 @@ namespace cyvera
             fontDriver = new Fonts(xref);
             colDriver = new Colors();
             imgDriver = new Pictures(xref);
-            int j = imgDriver.ImgTable.Count;
             resources = new Resources(xref);
 			
 			tblp = new Table();
@@ -717,30 +716,30 @@ namespace cyvera
                             ArrayList arStyleByte = new ArrayList();
                             ArrayList arStyleNum = new ArrayList();
 
-                            ByteClass bs3 = new ByteClass();
-                            ByteClass bs2 = new ByteClass();
+                            ByteClass styleBytes = new ByteClass();
+                            ByteClass keyWord = new ByteClass();
 
                             while (i < end)
                             {
                                 if (rtfByte[i] == 92)
                                 {
-                                    bs2.Clear();
-                                    bs2.Add(RtfControlWordRead(rtfByte, ref i));
+                                    keyWord.Clear();
+                                    keyWord.Add(RtfControlWordRead(rtfByte, ref i));
 
                                     // The first control word inside a style entry is its number.
                                     // If it is not an "s" followed by digits, the entry is given
                                     // number 0 and the word is kept as formatting.
                                     if (firstControlWord == true)
                                     {
-                                        if (bs2.b[1] == 115 && bs2.b[2] >= 48 && bs2.b[2] <= 57)
+                                        if (keyWord.b[1] == 115 && keyWord.b[2] >= 48 && keyWord.b[2] <= 57)
                                         {
                                             int posNum = 2;
-                                            arStyleNum.Add(ReadInt(bs2.b, ref posNum));
-                                            bs2.Clear();
+                                            arStyleNum.Add(ReadInt(keyWord.b, ref posNum));
+                                            keyWord.Clear();
                                         }
                                         else
                                         { arStyleNum.Add(0); }
-                                        bs3.Add(bs2);
+                                        styleBytes.Add(keyWord);
                                         firstControlWord = false;
                                         continue;
                                     }
@@ -749,22 +748,22 @@ namespace cyvera
                                         // A new style number closes the formatting gathered so far
                                         // and starts the next entry. arStyleByte and arStyleNum
                                         // stay index-aligned.
-                                        if (bs2.b[1] == 115 && bs2.b[2] >= 48 && bs2.b[2] <= 57)
+                                        if (keyWord.b[1] == 115 && keyWord.b[2] >= 48 && keyWord.b[2] <= 57)
                                         {
                                             int posNum = 2;
-                                            ByteClass b1 = new ByteClass(bs3.len + 1);
-                                            b1.Add(bs3);
-                                            arStyleByte.Add(b1);
-                                            bs3.Clear();
-                                            arStyleNum.Add(ReadInt(bs2.b, ref posNum));
+                                            ByteClass style = new ByteClass(styleBytes.len + 1);
+                                            style.Add(styleBytes);
+                                            arStyleByte.Add(style);
+                                            styleBytes.Clear();
+                                            arStyleNum.Add(ReadInt(keyWord.b, ref posNum));
                                             continue;
                                         }
                                         else
                                         {
-                                            bs3.Add(bs2);
+                                            styleBytes.Add(keyWord);
                                             // A "\*" destination is skipped whole by jumping to
                                             // the end of its group.
-                                            if (bs2.b[1] == 42)
+                                            if (keyWord.b[1] == 42)
                                             {
                                                 i = CutBrackets(this.tf, i);
                                                 i--;
@@ -775,10 +774,10 @@ namespace cyvera
                                 i++;
                             }
 
-                            ByteClass b = new ByteClass(bs3.len + 1);
-                            b.Add(bs3);
+                            ByteClass b = new ByteClass(styleBytes.len + 1);
+                            b.Add(styleBytes);
                             arStyleByte.Add(b);
-                            bs3.Clear();
+                            styleBytes.Clear();
 
                             // After the style sheet, each "\s" reference up to the end of the text
                             // is expanded in place by inserting that style's formatting before it.
@@ -1160,13 +1159,13 @@ namespace cyvera
                         tf2.posRtf = i + 6;
                         if (TestCloseWord(rtfByte[tf2.posRtf + 1])) { tf2.posRtf++; }
 
-                        Parser block5 = new Parser();
+                        Parser headerFooterParser = new Parser();
 
                         tf2.getParamParagraph = true;
                         pp2.pageMarginBottom = -1000;
-                        block5.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, CutBrackets(this.tf, i), ts, ps, new Table());
+                        headerFooterParser.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, CutBrackets(this.tf, i), ts, ps, new Table());
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamHeader.Clear();
-                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamHeader.Add(block5.toStream);
+                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamHeader.Add(headerFooterParser.toStream);
 
                         // Any part of the header that reaches below the top margin becomes extra
                         // top space for body text.
@@ -1193,13 +1192,13 @@ namespace cyvera
                         tf2.posRtf = i + 7;
                         if (TestCloseWord(rtfByte[tf2.posRtf + 1])) { tf2.posRtf++; }
 
-                        Parser block5 = new Parser();
+                        Parser headerFooterParser = new Parser();
 
                         tf2.getParamParagraph = true;
                         pp2.pageMarginBottom = -1000;
-                        block5.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, CutBrackets(this.tf, i), ts, ps, new Table());
+                        headerFooterParser.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, CutBrackets(this.tf, i), ts, ps, new Table());
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamHeaderr.Clear();
-                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamHeaderr.Add(block5.toStream);
+                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamHeaderr.Add(headerFooterParser.toStream);
 
                         if (pp2.cury < pp.pageHeight - pp.pageMarginTop) { ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).addHeaderMargin = pp.pageHeight - pp.pageMarginTop - pp2.cury; }
                         else { ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).addHeaderMargin = 0; }
@@ -1219,13 +1218,13 @@ namespace cyvera
                         tf2.posRtf = i + 7;
                         if (TestCloseWord(rtfByte[tf2.posRtf + 1])) { tf2.posRtf++; }
 
-                        Parser block5 = new Parser();
+                        Parser headerFooterParser = new Parser();
 
                         tf2.getParamParagraph = true;
                         pp2.pageMarginBottom = -1000;
-                        block5.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, CutBrackets(this.tf, i), ts, ps, new Table());
+                        headerFooterParser.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, CutBrackets(this.tf, i), ts, ps, new Table());
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamHeaderf.Clear();
-                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamHeaderf.Add(block5.toStream);
+                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamHeaderf.Add(headerFooterParser.toStream);
                         if (pp2.cury < pp.pageHeight - pp.pageMarginTop) { ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).addHeaderfMargin = pp.pageHeight - pp.pageMarginTop - pp2.cury; }
                         else { ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).addHeaderfMargin = 0; }
 
@@ -1246,17 +1245,17 @@ namespace cyvera
                         tf2.TextFormatCopy(this.tf);
                         tf2.posRtf = i + 6;
                         if (TestCloseWord(rtfByte[tf2.posRtf + 1])) { tf2.posRtf++; }
-                        Parser block5 = new Parser();
+                        Parser headerFooterParser = new Parser();
 
                         tf2.getParamParagraph = true;
-                        block5.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, end, ts, ps, new Table());
+                        headerFooterParser.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, end, ts, ps, new Table());
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurX = tf2.pgnCurX;
                         this.tf.posNumPages = tf2.posNumPages;
                         // The footer is parsed twice. The first pass, from the top, only measures
                         // its height ch. The second draws it at ch plus the footer distance above
                         // the bottom edge, so its last line ends at that distance.
                         float ch = pp.pageHeight - pp.pageMarginTop - pp2.cury;
-                        block5.toStream.Clear();
+                        headerFooterParser.toStream.Clear();
                         tf2.TextFormatCopy(this.tf);
                         tf2.headerFooterWrite = -1;
                         pp2.PagePropertiesCopy(this.pp);
@@ -1273,9 +1272,9 @@ namespace cyvera
                         pp2.cury = ch + ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).posFooterY;
                         pp2.pageMarginBottom = -1000;
 
-                        block5.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, end, ts, ps, new Table());
+                        headerFooterParser.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, end, ts, ps, new Table());
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooter.Clear();
-                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooter.Add(block5.toStream);
+                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooter.Add(headerFooterParser.toStream);
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurY = tf2.pgnCurY;
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnSize = tf2.pgnSize;
                     }
@@ -1289,15 +1288,15 @@ namespace cyvera
                         pp2.cury = pp.pageHeight - pp.pageMarginTop;
                         tf2.TextFormatCopy(this.tf);
                         tf2.posRtf = i + 7;
-                        Parser block5 = new Parser();
+                        Parser headerFooterParser = new Parser();
 
                         tf2.getParamParagraph = true;
                         if (TestCloseWord(rtfByte[tf2.posRtf + 1])) { tf2.posRtf++; }
-                        block5.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, end, ts, ps, new Table());
+                        headerFooterParser.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, end, ts, ps, new Table());
                         this.tf.posNumPages = tf2.posNumPages;
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurX = tf2.pgnCurX;
                         float ch = pp.pageHeight - pp.pageMarginTop - pp2.cury;
-                        block5.toStream.Clear();
+                        headerFooterParser.toStream.Clear();
                         tf2.TextFormatCopy(this.tf);
                         tf2.headerFooterWrite = -1;
                         pp2.PagePropertiesCopy(this.pp);
@@ -1310,9 +1309,9 @@ namespace cyvera
                         pp2.cury = ch + ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).posFooterY;
                         pp2.pageMarginBottom = -1000;
                         if (TestCloseWord(rtfByte[tf2.posRtf + 1])) { tf2.posRtf++; }
-                        block5.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, end, ts, ps, new Table());
+                        headerFooterParser.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, end, ts, ps, new Table());
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooterr.Clear();
-                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooterr.Add(block5.toStream);
+                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooterr.Add(headerFooterParser.toStream);
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurY = tf2.pgnCurY;
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnSize = tf2.pgnSize;
                     }
@@ -1328,16 +1327,16 @@ namespace cyvera
                         pp2.cury = pp.pageHeight;
                         tf2.TextFormatCopy(this.tf);
                         tf2.posRtf = i + 7;
-                        Parser block5 = new Parser();
+                        Parser headerFooterParser = new Parser();
 
                         tf2.getParamParagraph = true;
                         if (TestCloseWord(rtfByte[tf2.posRtf + 1])) { tf2.posRtf++; }
 
-                        block5.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, end, ts, ps, new Table());
+                        headerFooterParser.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, end, ts, ps, new Table());
                         this.tf.posNumPages = tf2.posNumPages;
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurX = tf2.pgnCurX;
                         float ch = pp.pageHeight - pp2.cury;
-                        block5.toStream.Clear();
+                        headerFooterParser.toStream.Clear();
                         tf2.TextFormatCopy(this.tf);
                         tf2.headerFooterWrite = -1;
                         pp2.PagePropertiesCopy(this.pp);
@@ -1351,9 +1350,9 @@ namespace cyvera
                         pp2.cury = ch + ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).posFooterY;
                         pp2.pageMarginBottom = -1000;
                         if (TestCloseWord(rtfByte[tf2.posRtf + 1])) { tf2.posRtf++; }
-                        block5.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, end, ts, ps, new Table());
+                        headerFooterParser.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, end, ts, ps, new Table());
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooterf.Clear();
-                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooterf.Add(block5.toStream);
+                        ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooterf.Add(headerFooterParser.toStream);
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurY = tf2.pgnCurY;
                         ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnSize = tf2.pgnSize;
                     }
@@ -1371,7 +1370,7 @@ namespace cyvera
                 tf2.posRtf = i + 6;
                 if (tf2.posRtf + 1 < rtfByte.Length && TestCloseWord(rtfByte[tf2.posRtf + 1])) { tf2.posRtf++; }
 
-                Parser block5 = new Parser();
+                Parser headerFooterParser = new Parser();
 
                 tf2.getParamParagraph = true;
 
@@ -1386,14 +1385,14 @@ namespace cyvera
                     headx.Add(ts.Header);
                     headx.Add(" ");
                     tf2.posRtf = 0;
-                    block5.Parse(xref, headx.b, f, c, this.imgDriver, pp2, tf2, ts.Header.Length + 2, ts, ps, new Table());
+                    headerFooterParser.Parse(xref, headx.b, f, c, this.imgDriver, pp2, tf2, ts.Header.Length + 2, ts, ps, new Table());
                 }
                 else
                 {
-                    block5.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, CutBrackets(this.tf, i), ts, ps, new Table());
+                    headerFooterParser.Parse(xref, rtfByte, f, c, this.imgDriver, pp2, tf2, CutBrackets(this.tf, i), ts, ps, new Table());
                 }
                 ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamHeader.Clear();
-                ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamHeader.Add(block5.toStream);
+                ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamHeader.Add(headerFooterParser.toStream);
 
                 if (pp2.cury < pp.pageHeight - pp.pageMarginTop) { ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).addHeaderMargin = pp.pageHeight - pp.pageMarginTop - pp2.cury; }
                 else { ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).addHeaderMargin = 0; }
@@ -1416,7 +1415,7 @@ namespace cyvera
                 tf2.TextFormatCopy(this.tf);
                 tf2.posRtf = i + 6;
                 if (tf2.posRtf + 1 < rtfByte.Length && TestCloseWord(rtfByte[tf2.posRtf + 1])) { tf2.posRtf++; }
-                Parser block5 = new Parser();
+                Parser headerFooterParser = new Parser();
 
                 tf2.getParamParagraph = true;
 
@@ -1428,12 +1427,12 @@ namespace cyvera
                     footx.Add(" ");
                     tf2.posRtf = 0;
 
-                    block5.Parse(xref, footx.b, f, c, this.imgDriver, pp2, tf2, ts.Footer.Length + 2, ts, ps, new Table());
+                    headerFooterParser.Parse(xref, footx.b, f, c, this.imgDriver, pp2, tf2, ts.Footer.Length + 2, ts, ps, new Table());
                 }
                 ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurX = tf2.pgnCurX;
                 this.tf.posNumPages = tf2.posNumPages;
                 float ch = pp.pageHeight - pp.pageMarginTop - pp2.cury;
-                block5.toStream.Clear();
+                headerFooterParser.toStream.Clear();
                 tf2.TextFormatCopy(this.tf);
                 tf2.headerFooterWrite = -1;
                 pp2.PagePropertiesCopy(this.pp);
@@ -1454,11 +1453,11 @@ namespace cyvera
                     footx.Add(ts.Footer);
                     footx.Add(" ");
                     tf2.posRtf = 0;
-                    block5.Parse(xref, footx.b, f, c, this.imgDriver, pp2, tf2, ts.Footer.Length + 2, ts, ps, new Table());
+                    headerFooterParser.Parse(xref, footx.b, f, c, this.imgDriver, pp2, tf2, ts.Footer.Length + 2, ts, ps, new Table());
                 }
 
                 ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooter.Clear();
-                ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooter.Add(block5.toStream);
+                ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).streamFooter.Add(headerFooterParser.toStream);
                 ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnCurY = tf2.pgnCurY;
                 ((HeaderFooterStruct)tf.HeaderFooter[tf.HeaderFooter.Count - 1]).pgnSize = tf2.pgnSize;
             }

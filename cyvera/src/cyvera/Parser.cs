@@ -183,8 +183,8 @@ namespace cyvera
 			{
 				posProp = 0;
 				int itap = tf.nesting + 1;
-				byte[] k2;
-				k2 = new byte[25];
+				byte[] keyWord;
+				keyWord = new byte[25];
 
 				// The second scan tracks itap up and down so that only the nested-table properties
 				// belonging to the next level are taken, not those of deeper tables.
@@ -192,28 +192,28 @@ namespace cyvera
 				{
 					if (rtfByte[pos] == 0x5c)
 					{
-						k2 = RtfControlWordRead(rtfByte, ref pos, new TextFormat());
+						keyWord = RtfControlWordRead(rtfByte, ref pos, new TextFormat());
 						// A "\*" destination marker is read as a two-byte keyword. The real
 						// keyword after it is then read separately.
-						if (k2[0] == 0x5c && k2[1] == 0x2a)
+						if (keyWord[0] == 0x5c && keyWord[1] == 0x2a)
 						{
 							pos++;
-							k2 = RtfControlWordRead(rtfByte, ref pos, new TextFormat());
-							if (k2[0] == 0x5c && k2[1] == 'n' && k2[2] == 'e' && k2[3] == 's' && k2[4] == 't' && k2[5] == 't' &&
-								k2[6] == 'a' && k2[7] == 'b' && k2[8] == 'l' && k2[9] == 'e' && itap == tf.nesting + 1)
+							keyWord = RtfControlWordRead(rtfByte, ref pos, new TextFormat());
+							if (keyWord[0] == 0x5c && keyWord[1] == 'n' && keyWord[2] == 'e' && keyWord[3] == 's' && keyWord[4] == 't' && keyWord[5] == 't' &&
+								keyWord[6] == 'a' && keyWord[7] == 'b' && keyWord[8] == 'l' && keyWord[9] == 'e' && itap == tf.nesting + 1)
 							{
 								posProp = pos;
 								posProp++;
 							}
 						}
-						if (k2[0] == 0x5c && k2[1] == 'i' && k2[2] == 't' && k2[3] == 'a' && k2[4] == 'p')
+						if (keyWord[0] == 0x5c && keyWord[1] == 'i' && keyWord[2] == 't' && keyWord[3] == 'a' && keyWord[4] == 'p')
 						{
-							int k1 = (ReadInt(k2, 5));
-							if (k1 > itap)
+							int itapRead = ReadInt(keyWord, 5);
+							if (itapRead > itap)
 							{
 								itap++;
 							}
-							else if (k1 < itap)
+							else if (itapRead < itap)
 							{
 								itap--;
 							}
@@ -233,61 +233,61 @@ namespace cyvera
 		{
 			bool fstr = false;
 			bool fMain = true; 
-			byte[] k2 = new byte[25];
+			byte[] keyWord = new byte[25];
 				
 			for (; pos < rtfByte.Length - 5 && fMain!=false; pos++)
 			{
 				if (rtfByte[pos] == 0x5c)
 				{
-					int k1 = pos;
-					k2 = RtfControlWordRead(rtfByte, ref pos, new TextFormat());
+					int posWord = pos;
+					keyWord = RtfControlWordRead(rtfByte, ref pos, new TextFormat());
 
 					// "\*" destinations are skipped whole, so keywords inside them cannot end the
 					// range.
-					if (k2[1] == 0x2a && TestCloseWord(k2[2]))
+					if (keyWord[1] == 0x2a && TestCloseWord(keyWord[2]))
 					{
 						pos = CutBrackets(tf, pos) + 1;
 					}
 
-					if (k2[1] == 't' && k2[2] == 'r' && k2[3] == 'o' && k2[4] == 'w' && k2[5] == 'd' &&
-						TestCloseWord(k2[6]))
+					if (keyWord[1] == 't' && keyWord[2] == 'r' && keyWord[3] == 'o' && keyWord[4] == 'w' && keyWord[5] == 'd' &&
+						TestCloseWord(keyWord[6]))
 					{
 						if (!fstr)
 						{
 							fstr = true;
-							tblb = k1;
+							tblb = posWord;
 						}
 						else
 						{
 							fMain = false;
-							tble = k1 - 1;
+							tble = posWord - 1;
 						}
 					}
-					if (k2[1] == 'i' && k2[2] == 'n' && k2[3] == 't' && k2[4] == 'b' && k2[5] == 'l' && TestCloseWord(k2[6]))
+					if (keyWord[1] == 'i' && keyWord[2] == 'n' && keyWord[3] == 't' && keyWord[4] == 'b' && keyWord[5] == 'l' && TestCloseWord(keyWord[6]))
 					{
 						if (fstr)
 						{
 							fMain = false;
-							tble = k1 - 1;
+							tble = posWord - 1;
 						}
 					}
 					// There is no delimiter test after "row", so any keyword starting with \row
 					// also ends the range.
-					if (k2[1] == 'r' && k2[2] == 'o' && k2[3] == 'w')
+					if (keyWord[1] == 'r' && keyWord[2] == 'o' && keyWord[3] == 'w')
 					{
 						if (fstr)
 						{
 							fMain = false;
-							tble = k1 - 1;
+							tble = posWord - 1;
 						}					
 					}
-					if (k2[1] == 'c' && k2[2] == 'e' && k2[3] == 'l' && k2[4] == 'l' &&
-						TestCloseWord(k2[5]))
+					if (keyWord[1] == 'c' && keyWord[2] == 'e' && keyWord[3] == 'l' && keyWord[4] == 'l' &&
+						TestCloseWord(keyWord[5]))
 					{
 						if (fstr)
 						{
 							fMain = false;
-							tble = k1 - 1;
+							tble = posWord - 1;
 						}
 					}
 				}
@@ -2889,10 +2889,10 @@ namespace cyvera
 					float ph = ((ImgStruct)arImg[ImTmp]).heigth / ((ImgStruct)arImg[ImTmp]).dposy;
 					// The target size is the mean of the two ratios of pixel size to display size,
 					// divided by 20.
-					float Ot = (pw + ph) / (20);
+					float scale = (pw + ph) / 20;
 
-					((ImgStruct)arImg[ImTmp]).width = (int)(((ImgStruct)arImg[ImTmp]).width / Ot);
-					((ImgStruct)arImg[ImTmp]).heigth = (int)(((ImgStruct)arImg[ImTmp]).heigth / Ot);
+					((ImgStruct)arImg[ImTmp]).width = (int)(((ImgStruct)arImg[ImTmp]).width / scale);
+					((ImgStruct)arImg[ImTmp]).heigth = (int)(((ImgStruct)arImg[ImTmp]).heigth / scale);
 
 
 					System.Drawing.Bitmap ImgTmp = new Bitmap(ImgSrc, ((ImgStruct)arImg[ImTmp]).width, ((ImgStruct)arImg[ImTmp]).heigth);
@@ -3616,8 +3616,8 @@ namespace cyvera
 			tf.endLineLine = false;
 			tf.imageWriteWidth = true;
 			bool fm = true;
-			Byte[] k2;
-			k2 = new byte[25];
+			Byte[] keyWord;
+			keyWord = new byte[25];
 			eRtfKeyWordType o = eRtfKeyWordType.RtfUnknownControlWord;
 			// posRtf normally points at the last byte already used, so it is moved forward unless
 			// it is on a backslash. Plain text at position 0 has nothing used yet.
@@ -3665,13 +3665,13 @@ namespace cyvera
 				{
 					if (rtfByte[tf.posRtf] == 0x5C)
 					{
-						k2 = RtfControlWordRead(rtfByte, ref tf.posRtf, tf);
+						keyWord = RtfControlWordRead(rtfByte, ref tf.posRtf, tf);
 						if (tf.posRtf > posEnd)
 						{
 							break;
 						}
 						// A \tab counts as a word boundary for breaking and justification.
-						if (k2[1] == 't' && k2[2] == 'a' && k2[3] == 'b' && TestCloseWord(k2[4]))
+						if (keyWord[1] == 't' && keyWord[2] == 'a' && keyWord[3] == 'b' && TestCloseWord(keyWord[4]))
 						{
 							if (newLine != null)
 							{
@@ -3706,15 +3706,15 @@ namespace cyvera
 
 							else
 							{
-								if (k2[1] == 'p' && k2[2] == 'l' && k2[3] == 'a' && k2[4] == 'i' && k2[5] == 'n' && TestCloseWord(k2[6]))
+								if (keyWord[1] == 'p' && keyWord[2] == 'l' && keyWord[3] == 'a' && keyWord[4] == 'i' && keyWord[5] == 'n' && TestCloseWord(keyWord[6]))
 								{
 									tf.arV.Add(new PosStruct(tf.posRtf, CutBrackets(tf, tf.posRtf), 1));
 								}
 
 
-								if (k2[1] == 'v' && TestCloseWord(k2[2]))
+								if (keyWord[1] == 'v' && TestCloseWord(keyWord[2]))
 								{
-									if (k2[2] == '0')
+									if (keyWord[2] == '0')
 									{
 										tf.arV.Add(new PosStruct(tf.posRtf, CutBrackets(tf, tf.posRtf), 1));
 									}
@@ -3729,7 +3729,7 @@ namespace cyvera
 						}
 						else
 						{
-							o = RtfControlWordDispatch(rtfByte, k2, xref, f, c, img, pp, tf, ts, ps);
+							o = RtfControlWordDispatch(rtfByte, keyWord, xref, f, c, img, pp, tf, ts, ps);
 						}
 						
 							switch (o)
@@ -3745,7 +3745,7 @@ namespace cyvera
 								case eRtfKeyWordType.RtfSymbol:
 									{
 										symFlag = true;
-										if (!(k2[1] == 'e' && k2[2] == 'n' && k2[3] == 'd' && k2[4] == 'a' && k2[5] == 's' && k2[6] == 'h'))
+										if (!(keyWord[1] == 'e' && keyWord[2] == 'n' && keyWord[3] == 'd' && keyWord[4] == 'a' && keyWord[5] == 's' && keyWord[6] == 'h'))
 										{
 											// Control symbols such as "\{" are printed as the
 											// following byte. \endash is printed as a dash
@@ -4244,9 +4244,9 @@ namespace cyvera
 						tf.fontNamePdf = ((FontOne)f.GetFontByNum(xref, tf)).fnamePdf;
 					}
 
-					// The byte at posRtf and the hex escape in k2 are both checked. k2 may still
+					// The byte at posRtf and the hex escape in keyWord are both checked. keyWord may still
 					// hold a word read earlier.
-					if ((rtfByte[tf.posRtf] == ' ') || (ReadHex(k2, 2, 2) == ' '))
+					if ((rtfByte[tf.posRtf] == ' ') || (ReadHex(keyWord, 2, 2) == ' '))
 					{
 						if (!tf.endLine)
 						{
@@ -4291,9 +4291,9 @@ namespace cyvera
 					{
 						if (symHexFlag)
 						{
-							x = AddPosX_Width((byte)(ReadHex(k2, 2, 2)), tf);
+							x = AddPosX_Width((byte)(ReadHex(keyWord, 2, 2)), tf);
 						}
-						else if (symFlag && k2[1] == 'e' && k2[2] == 'n' && k2[3] == 'd' && k2[4] == 'a' && k2[5] == 's' && k2[6] == 'h')
+						else if (symFlag && keyWord[1] == 'e' && keyWord[2] == 'n' && keyWord[3] == 'd' && keyWord[4] == 'a' && keyWord[5] == 's' && keyWord[6] == 'h')
 						{
 							x = AddPosX_Width(45, tf);
 						}
@@ -4306,7 +4306,7 @@ namespace cyvera
 							{ x = x / 1.6f; };
 						}
 					}
-					if ((rtfByte[tf.posRtf] != ' ') || (ReadHex(k2, 2, 2) != ' '))
+					if ((rtfByte[tf.posRtf] != ' ') || (ReadHex(keyWord, 2, 2) != ' '))
 					{
 						fw = false;
 						{ tf.posEndWordPdf = pp.curx; };
@@ -4314,7 +4314,7 @@ namespace cyvera
 					}
 					// p remembers the last word boundary. When the line breaks, processing resumes
 					// there, so a word is not split.
-					if ((rtfByte[tf.posRtf] == ' ') || (ReadHex(k2, 2, 2) == ' ') || (tf.endLine == true))
+					if ((rtfByte[tf.posRtf] == ' ') || (ReadHex(keyWord, 2, 2) == ' ') || (tf.endLine == true))
 					{
 						if (ig == 0)
 						{ --p; }
@@ -4355,14 +4355,14 @@ namespace cyvera
 						if (((ColorBkStruct)tf.arColorBk[GetCBk(tf)]).dposx == 0)
 						{
 							{ ((ColorBkStruct)tf.arColorBk[GetCBk(tf)]).dposx = pp.curx - ((ColorBkStruct)tf.arColorBk[GetCBk(tf)]).bposx; };
-							ColorBkStruct ColorBkStructTmp12 = new ColorBkStruct(((ColorBkStruct)tf.arColorBk[GetCBk(tf)]).color, (10000), 0, 0, 0, 0, ((ColorBkStruct)tf.arColorBk[GetCBk(tf)]).posClose);
-							tf.arColorBk.Add(ColorBkStructTmp12);
+							ColorBkStruct ColorBkStructTmp = new ColorBkStruct(((ColorBkStruct)tf.arColorBk[GetCBk(tf)]).color, (10000), 0, 0, 0, 0, ((ColorBkStruct)tf.arColorBk[GetCBk(tf)]).posClose);
+							tf.arColorBk.Add(ColorBkStructTmp);
 						}
 						if (((ColorBkStruct)tf.arColorBk2[GetCBk2(tf)]).dposx == 0)
 						{
 							{ ((ColorBkStruct)tf.arColorBk2[GetCBk2(tf)]).dposx = tf.posEndWordPdf - ((ColorBkStruct)tf.arColorBk2[GetCBk2(tf)]).bposx; };
-							ColorBkStruct ColorBkStructTmp12 = new ColorBkStruct(((ColorBkStruct)tf.arColorBk2[GetCBk2(tf)]).color, (10000), 0, 0, 0, 0, ((ColorBkStruct)tf.arColorBk2[GetCBk2(tf)]).posClose);
-							tf.arColorBk2.Add(ColorBkStructTmp12);
+							ColorBkStruct ColorBkStructTmp = new ColorBkStruct(((ColorBkStruct)tf.arColorBk2[GetCBk2(tf)]).color, (10000), 0, 0, 0, 0, ((ColorBkStruct)tf.arColorBk2[GetCBk2(tf)]).posClose);
+							tf.arColorBk2.Add(ColorBkStructTmp);
 						}
 
 						// Open underlines are ended at the line end and started again from the
@@ -4436,7 +4436,7 @@ namespace cyvera
 							}
 							newLine.Add("\\");
 							// Escaped bytes are written as a PDF octal escape. 183 becomes "\267".
-							newLine.Add(System.Convert.ToString(ReadHex(k2, 2, 2), 8));
+							newLine.Add(System.Convert.ToString(ReadHex(keyWord, 2, 2), 8));
 						}
 					}
 					else if (symFlag)
@@ -4445,7 +4445,7 @@ namespace cyvera
 						{
 							tbl.Clear();
 						}
-						if (k2[1] == 'e' && k2[2] == 'n' && k2[3] == 'd' && k2[4] == 'a' && k2[5] == 's' && k2[6] == 'h')
+						if (keyWord[1] == 'e' && keyWord[2] == 'n' && keyWord[3] == 'd' && keyWord[4] == 'a' && keyWord[5] == 's' && keyWord[6] == 'h')
 						{
 							if (newLine != null)
 							{
@@ -4496,14 +4496,14 @@ namespace cyvera
 			if (((ColorBkStruct)tf.arColorBk[GetCBk(tf)]).dposx == 0)
 			{
 				{ ((ColorBkStruct)tf.arColorBk[GetCBk(tf)]).dposx = pp.curx - ((ColorBkStruct)tf.arColorBk[GetCBk(tf)]).bposx; };
-				ColorBkStruct ColorBkStructTmp12 = new ColorBkStruct(((ColorBkStruct)tf.arColorBk[GetCBk(tf)]).color, (10000), 0, 0, 0, 0, ((ColorBkStruct)tf.arColorBk[GetCBk(tf)]).posClose);
-				tf.arColorBk.Add(ColorBkStructTmp12);
+				ColorBkStruct ColorBkStructTmp = new ColorBkStruct(((ColorBkStruct)tf.arColorBk[GetCBk(tf)]).color, (10000), 0, 0, 0, 0, ((ColorBkStruct)tf.arColorBk[GetCBk(tf)]).posClose);
+				tf.arColorBk.Add(ColorBkStructTmp);
 			}
 			if (((ColorBkStruct)tf.arColorBk2[GetCBk2(tf)]).dposx == 0)
 			{
 				{ ((ColorBkStruct)tf.arColorBk2[GetCBk2(tf)]).dposx = tf.posEndWordPdf - ((ColorBkStruct)tf.arColorBk2[GetCBk2(tf)]).bposx; };
-				ColorBkStruct ColorBkStructTmp12 = new ColorBkStruct(((ColorBkStruct)tf.arColorBk2[GetCBk2(tf)]).color, (10000), 0, 0, 0, 0, ((ColorBkStruct)tf.arColorBk2[GetCBk2(tf)]).posClose);
-				tf.arColorBk2.Add(ColorBkStructTmp12);
+				ColorBkStruct ColorBkStructTmp = new ColorBkStruct(((ColorBkStruct)tf.arColorBk2[GetCBk2(tf)]).color, (10000), 0, 0, 0, 0, ((ColorBkStruct)tf.arColorBk2[GetCBk2(tf)]).posClose);
+				tf.arColorBk2.Add(ColorBkStructTmp);
 			}
 			
 
