@@ -300,7 +300,7 @@ namespace cyvera
 		/// </summary>		
 		public void GetAlignmentPar(Byte[] rtfByte, int pos, TextFormat tf, PageProperties pp, eTextStyle ts)
 		{
-			int TdO = 0;
+			int listTextEnd = 0;
 			for (; pos < rtfByte.Length - 5; pos++)
 			{
 				// Callers pass positions such as tf.posRtf that may be -1 at the start of a
@@ -341,13 +341,13 @@ namespace cyvera
 					pos--;
 				}
 
-				if (TdO > 0)
+				if (listTextEnd > 0)
 				{
 					if (rtfByte[pos] == '}')
 					{
-						if (TdO <= pos)
+						if (listTextEnd <= pos)
 						{
-							TdO = 0;
+							listTextEnd = 0;
 						}
 					}
 				}
@@ -567,10 +567,10 @@ namespace cyvera
 						rtfByte[pos + 5] == 'x' && rtfByte[pos + 6] == 't' && TestCloseWord(rtfByte[pos + 7]) || rtfByte[pos + 1] == 'l' && rtfByte[pos + 2] == 'i' && rtfByte[pos + 3] == 's' && rtfByte[pos + 4] == 't' && rtfByte[pos + 5] == 't' && rtfByte[pos + 6] == 'e' &&
 						rtfByte[pos + 7] == 'x' && rtfByte[pos + 8] == 't' && TestCloseWord(rtfByte[pos + 9]))
 					{
-						// TdO holds the closing brace of a \pntext or \listtext group. While it is
-						// set, a \pard does not reset the indents, so the list number keeps its
+						// listTextEnd holds the closing brace of a \pntext or \listtext group. While it
+						// is set, a \pard does not reset the indents, so the list number keeps its
 						// paragraph's indent.
-						TdO = CutBrackets(tf, pos);
+						listTextEnd = CutBrackets(tf, pos);
 					}
 
 					// \pard restores every paragraph default, and also closes any open paragraph
@@ -594,7 +594,7 @@ namespace cyvera
 											((ColorBkStruct)tf.arColorBkWidth[tf.arColorBkWidth.Count - 1]).bposy;
 							}
 						}
-						if ((TdO <= 0))
+						if ((listTextEnd <= 0))
 						{
 							tf.arFi.Add(new PosStruct(tf.posRtf, CutBrackets(tf, pos), 0));
 							tf.pageLi = 0;
@@ -1189,7 +1189,7 @@ namespace cyvera
 					rtfByte[tf.posRtf + 11] == 'p' && rtfByte[tf.posRtf + 12] == 'r' && rtfByte[tf.posRtf + 13] == 'o' && rtfByte[tf.posRtf + 14] == 'p' &&
 					rtfByte[tf.posRtf + 15] == 's' && TestCloseWord(rtfByte[tf.posRtf + 16]) && tf.itap == tf.nesting + 1)
 				{
-					if (tbl.view12 == 1)
+					if (tbl.pass == 1)
 					{
 						if (tbl.flag == 1 || tbl.flag == 2)
 						{
@@ -1198,7 +1198,7 @@ namespace cyvera
 					}
 
 
-					if (tbl.view12 == 2)
+					if (tbl.pass == 2)
 					{
 						if (tbl.flag == 1 || tbl.flag == 2)
 						{
@@ -1808,9 +1808,9 @@ namespace cyvera
 				{
 					return eRtfKeyWordType.RtfControlWord;
 				}
-				// Measuring pass (view12 1) builds the row's cells. The output pass (view12 2)
+				// Measuring pass (pass 1) builds the row's cells. The output pass (pass 2)
 				// only advances the row index.
-				if (tbl.view12 == 1)
+				if (tbl.pass == 1)
 				{
 					if (tbl.flag == 0 || tbl.flag == -1)
 					{
@@ -1830,7 +1830,7 @@ namespace cyvera
 					}
 				}
 
-				if (tbl.view12 == 2)
+				if (tbl.pass == 2)
 				{
 					if (tbl.flag == 0 || tbl.flag == -1)
 					{
@@ -1846,7 +1846,7 @@ namespace cyvera
 
 			if (keyWord[1] == 't' && keyWord[2] == 'r' && keyWord[3] == 'r' && keyWord[4] == 'h' && (TestCloseWord(keyWord[5]) || keyWord[5] == '-' && TestCloseWord(keyWord[6])))
 			{
-				if (tbl.view12 == 1)
+				if (tbl.pass == 1)
 				{
 					// \trrh is in twips and gives the minimum row height used when the row is
 					// closed.
@@ -1858,7 +1858,7 @@ namespace cyvera
 			if (keyWord[1] == 't' && keyWord[2] == 'r' && keyWord[3] == 'l' && keyWord[4] == 'e' && keyWord[5] == 'f' && keyWord[6] == 't'
 				&& (TestCloseWord(keyWord[7]) || keyWord[7] == '-' && TestCloseWord(keyWord[8])))
 			{
-				if (tbl.view12 == 1 && tbl.flag == 1)
+				if (tbl.pass == 1 && tbl.flag == 1)
 				{
 					if (keyWord[7] == '-')
 					{
@@ -1879,7 +1879,7 @@ namespace cyvera
 			if (keyWord[1] == 't' && keyWord[2] == 'r' && keyWord[3] == 'g' && keyWord[4] == 'a' && keyWord[5] == 'p' && keyWord[6] == 'h'
 				&& TestCloseWord(keyWord[7]))			
 			{
-				if (tbl.view12 == 1 && tbl.flag == 1)
+				if (tbl.pass == 1 && tbl.flag == 1)
 				{
 					// \trgaph is the gap on each side of a cell, in twips. Dividing by 40 halves
 					// the points: 108 gives 2.
@@ -1892,7 +1892,7 @@ namespace cyvera
 			if (keyWord[1] == 't' && keyWord[2] == 'r' && keyWord[3] == 'p' && keyWord[4] == 'a' && keyWord[5] == 'd' && keyWord[6] == 'd' &&
 				keyWord[7] == 'l' && TestCloseWord(keyWord[8]))
 			{
-				if (tbl.view12 == 1 && tbl.flag == 1)
+				if (tbl.pass == 1 && tbl.flag == 1)
 				{
 					// Left and right padding use a divisor of 22: 108 gives 4.
 					tbl.pad[0] = ReadInt(keyWord, 8) / ilsz;
@@ -1902,7 +1902,7 @@ namespace cyvera
 			if (keyWord[1] == 't' && keyWord[2] == 'r' && keyWord[3] == 'p' && keyWord[4] == 'a' && keyWord[5] == 'd' && keyWord[6] == 'd' &&
 				keyWord[7] == 't' && TestCloseWord(keyWord[8]))
 			{
-				if (tbl.view12 == 1 && tbl.flag == 1)
+				if (tbl.pass == 1 && tbl.flag == 1)
 				{
 					tbl.pad[1] = ReadInt(keyWord, 8) / 20;
 				}
@@ -1911,7 +1911,7 @@ namespace cyvera
 			if (keyWord[1] == 't' && keyWord[2] == 'r' && keyWord[3] == 'p' && keyWord[4] == 'a' && keyWord[5] == 'd' && keyWord[6] == 'd' &&
 				keyWord[7] == 'r' && TestCloseWord(keyWord[8]))
 			{
-				if (tbl.view12 == 1 && tbl.flag == 1)
+				if (tbl.pass == 1 && tbl.flag == 1)
 				{
 					tbl.pad[2] = ReadInt(keyWord, 8) / ilsz;
 				}
@@ -1920,7 +1920,7 @@ namespace cyvera
 			if (keyWord[1] == 't' && keyWord[2] == 'r' && keyWord[3] == 'p' && keyWord[4] == 'a' && keyWord[5] == 'd' && keyWord[6] == 'd' &&
 				keyWord[7] == 'b' && TestCloseWord(keyWord[8]))
 			{
-				if (tbl.view12 == 1 && tbl.flag == 1)
+				if (tbl.pass == 1 && tbl.flag == 1)
 				{
 					tbl.pad[3] = ReadInt(keyWord, 8) / 20;
 				}
@@ -1929,7 +1929,7 @@ namespace cyvera
 			if (keyWord[1] == 'c' && keyWord[2] == 'l' && keyWord[3] == 'p' && keyWord[4] == 'a' && keyWord[5] == 'd' &&
 				keyWord[6] == 'l' && TestCloseWord(keyWord[7]))
 			{
-				if (tbl.view12 == 1 && tbl.flag == 1)
+				if (tbl.pass == 1 && tbl.flag == 1)
 				{
 					tbl.pad[0] = ReadInt(keyWord, 7) / ilsz;
 				}
@@ -1938,7 +1938,7 @@ namespace cyvera
 			if (keyWord[1] == 'c' && keyWord[2] == 'l' && keyWord[3] == 'p' && keyWord[4] == 'a' && keyWord[5] == 'd' &&
 				keyWord[6] == 't' && TestCloseWord(keyWord[7]))
 			{
-				if (tbl.view12 == 1 && tbl.flag == 1)
+				if (tbl.pass == 1 && tbl.flag == 1)
 				{
 					tbl.pad[1] = ReadInt(keyWord, 7) / 20;
 				}
@@ -1947,7 +1947,7 @@ namespace cyvera
 			if (keyWord[1] == 'c' && keyWord[2] == 'l' && keyWord[3] == 'p' && keyWord[4] == 'a' && keyWord[5] == 'd' &&
 				keyWord[6] == 'r' && TestCloseWord(keyWord[7]))
 			{
-				if (tbl.view12 == 1 && tbl.flag == 1)
+				if (tbl.pass == 1 && tbl.flag == 1)
 				{
 					tbl.pad[2] = ReadInt(keyWord, 7) / ilsz;
 				}
@@ -1956,38 +1956,38 @@ namespace cyvera
 			if (keyWord[1] == 'c' && keyWord[2] == 'l' && keyWord[3] == 'p' && keyWord[4] == 'a' && keyWord[5] == 'd' &&
 				keyWord[6] == 'b' && TestCloseWord(keyWord[7]))
 			{
-				if (tbl.view12 == 1 && tbl.flag == 1)
+				if (tbl.pass == 1 && tbl.flag == 1)
 				{
 					tbl.pad[3] = ReadInt(keyWord, 7) / 20;
 				}
 				return eRtfKeyWordType.RtfControlWord;
 			}
 			if (keyWord[1] == 'c' && keyWord[2] == 'l' && keyWord[3] == 'v' && keyWord[4] == 'm' && keyWord[5] == 'g'
-				&& keyWord[6] == 'f' && TestCloseWord(keyWord[7]) && tbl.view12 == 1 && tbl.flag == 1)
+				&& keyWord[6] == 'f' && TestCloseWord(keyWord[7]) && tbl.pass == 1 && tbl.flag == 1)
 			{
 				tbl.tmpCell.mrg = (0);
 				return eRtfKeyWordType.RtfControlWord;
 			}
 			if (keyWord[1] == 'c' && keyWord[2] == 'l' && keyWord[3] == 'v' && keyWord[4] == 'm' && keyWord[5] == 'r'
-				&& keyWord[6] == 'g' && TestCloseWord(keyWord[7]) && tbl.view12 == 1 && tbl.flag == 1)
+				&& keyWord[6] == 'g' && TestCloseWord(keyWord[7]) && tbl.pass == 1 && tbl.flag == 1)
 			{
 				tbl.tmpCell.mrg = (1);
 				return eRtfKeyWordType.RtfControlWord;
 			}
 			if (keyWord[1] == 'c' && keyWord[2] == 'l' && keyWord[3] == 'm' && keyWord[4] == 'g' && keyWord[5] == 'f'
-				&& TestCloseWord(keyWord[6]) && tbl.view12 == 1 && tbl.flag == 1)
+				&& TestCloseWord(keyWord[6]) && tbl.pass == 1 && tbl.flag == 1)
 			{
 				tbl.tmpCell.mrg = (2);
 				return eRtfKeyWordType.RtfControlWord;
 			}
 			if (keyWord[1] == 'c' && keyWord[2] == 'l' && keyWord[3] == 'm' && keyWord[4] == 'r' && keyWord[5] == 'g'
-				&& TestCloseWord(keyWord[6]) && tbl.view12 == 1 && tbl.flag == 1)
+				&& TestCloseWord(keyWord[6]) && tbl.pass == 1 && tbl.flag == 1)
 			{
 				tbl.tmpCell.mrg = (3);
 				return eRtfKeyWordType.RtfControlWord;
 			}
 			if (keyWord[1] == 'c' && keyWord[2] == 'l' && keyWord[3] == 'b' && keyWord[4] == 'r' && keyWord[5] == 'd' && keyWord[6] == 'r' && keyWord[7] == 'l'
-				&& TestCloseWord(keyWord[8]) && tbl.view12 == 1 && tbl.flag == 1)
+				&& TestCloseWord(keyWord[8]) && tbl.pass == 1 && tbl.flag == 1)
 			{
 				// \clbrdrX sets the side that the following \brdrcf and \brdrw apply to: 0 left, 1
 				// top, 2 right, 3 bottom. Colour slot 0 of the colour table is the default.
@@ -1996,48 +1996,48 @@ namespace cyvera
 				return eRtfKeyWordType.RtfControlWord;
 			}
 			if (keyWord[1] == 'c' && keyWord[2] == 'l' && keyWord[3] == 'b' && keyWord[4] == 'r' && keyWord[5] == 'd' && keyWord[6] == 'r' && keyWord[7] == 't'
-				&& TestCloseWord(keyWord[8]) && tbl.view12 == 1 && tbl.flag == 1)
+				&& TestCloseWord(keyWord[8]) && tbl.pass == 1 && tbl.flag == 1)
 			{
 				tbl.tmpCell.color[1] = (0);
 				tbl.tmpCell.brdr = (1);
 				return eRtfKeyWordType.RtfControlWord;
 			}
 			if (keyWord[1] == 'c' && keyWord[2] == 'l' && keyWord[3] == 'b' && keyWord[4] == 'r' && keyWord[5] == 'd' && keyWord[6] == 'r' && keyWord[7] == 'r'
-				&& TestCloseWord(keyWord[8]) && tbl.view12 == 1 && tbl.flag == 1)
+				&& TestCloseWord(keyWord[8]) && tbl.pass == 1 && tbl.flag == 1)
 			{
 				tbl.tmpCell.color[2] = (0);
 				tbl.tmpCell.brdr = (2);
 				return eRtfKeyWordType.RtfControlWord;
 			}
 			if (keyWord[1] == 'c' && keyWord[2] == 'l' && keyWord[3] == 'b' && keyWord[4] == 'r' && keyWord[5] == 'd' && keyWord[6] == 'r' && keyWord[7] == 'b'
-				&& TestCloseWord(keyWord[8]) && tbl.view12 == 1 && tbl.flag == 1)
+				&& TestCloseWord(keyWord[8]) && tbl.pass == 1 && tbl.flag == 1)
 			{
 				tbl.tmpCell.color[3] = (0);
 				tbl.tmpCell.brdr = (3);
 				return eRtfKeyWordType.RtfControlWord;
 			}
 			if (keyWord[1] == 'b' && keyWord[2] == 'r' && keyWord[3] == 'd' && keyWord[4] == 'r' && keyWord[5] == 'c' && keyWord[6] == 'f'
-				&& TestCloseWord(keyWord[7]) && tbl.view12 == 1 && tbl.flag == 1)
+				&& TestCloseWord(keyWord[7]) && tbl.pass == 1 && tbl.flag == 1)
 			{
 				int num = ReadInt(keyWord, 7);
 				tbl.tmpCell.color[tbl.tmpCell.brdr] = (num);
 				return eRtfKeyWordType.RtfControlWord;
 			}
 			if (keyWord[1] == 'b' && keyWord[2] == 'r' && keyWord[3] == 'd' && keyWord[4] == 'r' && keyWord[5] == 'n' && keyWord[6] == 'o' && keyWord[7] == 'n' &&
-				keyWord[8] == 'e' && TestCloseWord(keyWord[9]) && tbl.view12 == 1 && tbl.flag == 1)
+				keyWord[8] == 'e' && TestCloseWord(keyWord[9]) && tbl.pass == 1 && tbl.flag == 1)
 			{
 				// A colour of -1 means that side is not drawn.
 				tbl.tmpCell.color[tbl.tmpCell.brdr] = (-1);
 				return eRtfKeyWordType.RtfControlWord;
 			}
 			if (keyWord[1] == 'b' && keyWord[2] == 'r' && keyWord[3] == 'd' && keyWord[4] == 'r' && keyWord[5] == 't' && keyWord[6] == 'b'
-				&& keyWord[7] == 'l' && TestCloseWord(keyWord[8]) && tbl.view12 == 1 && tbl.flag == 1)
+				&& keyWord[7] == 'l' && TestCloseWord(keyWord[8]) && tbl.pass == 1 && tbl.flag == 1)
 			{
 				tbl.tmpCell.color[tbl.tmpCell.brdr] = (-1);
 				return eRtfKeyWordType.RtfControlWord;
 			}
 			if (keyWord[1] == 'b' && keyWord[2] == 'r' && keyWord[3] == 'd' && keyWord[4] == 'r' && keyWord[5] == 'w' && TestCloseWord(keyWord[6])
-				&& tbl.view12 == 1 && tbl.flag == 1)
+				&& tbl.pass == 1 && tbl.flag == 1)
 			{
 				double Width = (double)ReadInt(keyWord, 6) / (20);
 				// brdr is -1 until a side is chosen, and a width given before that is dropped.
@@ -2098,7 +2098,7 @@ namespace cyvera
 				&& TestCloseWord(keyWord[6]) || keyWord[1] == 'c' && keyWord[2] == 'e' && keyWord[3] == 'l' && keyWord[4] == 'l' && keyWord[5] == 'x' && keyWord[6] == '-'
 				&& TestCloseWord(keyWord[7]))
 			{
-				if (tbl.view12 == 1 && tbl.flag == 1)
+				if (tbl.pass == 1 && tbl.flag == 1)
 				{
 					// ReadInt reads the sign of a negative edge itself.
 					float k = (float)(ReadInt(keyWord, 6)) / 20;
@@ -2178,11 +2178,11 @@ namespace cyvera
 				// Paragraph properties are read before the cell's text is located, so the cell
 				// text starts with them.
 				GetAlignmentPar(rtfByte, tf.posRtf, tf, pp, ts);
-				if (tbl.view12 == 1)
+				if (tbl.pass == 1)
 				{
 					tf.itap = (1);
 				}
-				if (tbl.view12 == 2 )
+				if (tbl.pass == 2 )
 				{
 					if (tbl.c >= 0 && tf.nesting < 1)
 					{
@@ -2194,7 +2194,7 @@ namespace cyvera
 						}
 						if (tbl.c < ((ArrayList)tbl.arTrow[tbl.r]).Count)
 						{
-							if (tbl.GetCell(tbl.r, tbl.c).mrg2 >= 0 && tbl.view12 == 2)
+							if (tbl.GetCell(tbl.r, tbl.c).mrg2 >= 0 && tbl.pass == 2)
 							{
 								tbl.GetCell(tbl.r, tbl.c).mrg2--;
 							}
@@ -2203,7 +2203,7 @@ namespace cyvera
 					}
 				}
 
-				if (tbl.view12 == 1 && tbl.intbl == 0 && tf.nesting < 1)
+				if (tbl.pass == 1 && tbl.intbl == 0 && tf.nesting < 1)
 				{
 					int kolintbl = 0;
 					int posProp = 0;
@@ -2336,7 +2336,7 @@ namespace cyvera
 
 				// In a nested cell, the nested table's properties are parsed first with isemb set,
 				// so its \trowd is accepted.
-				if (tbl.view12 == 1 && tbl.intbl == 0 && tf.nesting > 0)
+				if (tbl.pass == 1 && tbl.intbl == 0 && tf.nesting > 0)
 				{
 					int posProp = 0;
 					int kolintbl = ScanIntblEmbeded(rtfByte, tf.posRtf, tf, ref posProp);
@@ -2366,7 +2366,7 @@ namespace cyvera
 				}
 
 
-				if (tbl.view12 == 2 && tbl.intbl == 0 && tf.nesting > 0 )
+				if (tbl.pass == 2 && tbl.intbl == 0 && tf.nesting > 0 )
 				{
 					if (tbl.arTrow.Count > 0)
 					{
@@ -2382,7 +2382,7 @@ namespace cyvera
 							}
 							if (tbl.c < ((ArrayList)tbl.arTrow[tbl.r]).Count)
 							{
-								if (tbl.GetCell(tbl.r, tbl.c).mrg2 >= 0 && tbl.view12 == 2)
+								if (tbl.GetCell(tbl.r, tbl.c).mrg2 >= 0 && tbl.pass == 2)
 								{
 									tbl.GetCell(tbl.r, tbl.c).mrg2--;
 								}
@@ -2397,7 +2397,7 @@ namespace cyvera
 			}
 			if (keyWord[1] == 'c' && keyWord[2] == 'e' && keyWord[3] == 'l' && keyWord[4] == 'l' && TestCloseWord(keyWord[5]))
 			{
-				if (tbl.view12 == 1)
+				if (tbl.pass == 1)
 				{
 					// A merged cell is only finished at its last \cell. Before that the count goes
 					// down and the column index stays.
@@ -2445,7 +2445,7 @@ namespace cyvera
 						tbl.c++;
 					}
 				}
-				if (tbl.view12 == 2)
+				if (tbl.pass == 2)
 				{
 					if (tbl.c < ((ArrayList)tbl.arTrow[tbl.r]).Count)
 					{
@@ -2466,7 +2466,7 @@ namespace cyvera
 				keyWord[6] == 'e' && keyWord[7] == 'l' && keyWord[8] == 'l' && TestCloseWord(keyWord[9]) && tf.itap == tf.nesting + 1)
 			{
 				GetAlignmentPar(rtfByte, tf.posRtf, tf, pp, ts);
-				if (tbl.view12 == 1)
+				if (tbl.pass == 1)
 				{
 					if (tf.nesting > 0)
 					{
@@ -2517,7 +2517,7 @@ namespace cyvera
 					}
 				}
 
-				if (tbl.view12 == 2)
+				if (tbl.pass == 2)
 				{
 					if (tbl.flag == 1)
 					{
@@ -2540,14 +2540,14 @@ namespace cyvera
 			// \row closes the row: borders and heights are finished as for \nestrow above.
 			if (keyWord[1] == 'r' && keyWord[2] == 'o' && keyWord[3] == 'w' && TestCloseWord(keyWord[4]))
 			{
-				if (tbl.view12 == 1)
+				if (tbl.pass == 1)
 				{
 					if (tbl.flag == 1 || tbl.flag == 2)
 					{
 						tbl.flag = 0;
 					}
 				}
-				if (tbl.view12 == 2)
+				if (tbl.pass == 2)
 				{
 					if (tbl.flag == 1 || tbl.flag == 2)
 					{
@@ -2632,7 +2632,7 @@ namespace cyvera
 
 			if (keyWord[1] == 'i' && keyWord[2] == 't' && keyWord[3] == 'a' && keyWord[4] == 'p' && TestCloseWord(keyWord[5]))
 			{
-				if (tbl.view12 == 1)
+				if (tbl.pass == 1)
 				{
 					tf.itap = (ReadInt(keyWord, 5));
 				}
@@ -3780,7 +3780,7 @@ namespace cyvera
 							}
 						// On the measuring pass, formatting words add no width, so nothing more is
 						// needed.
-						if (!tf.endLine && !symHexFlag && !symFlag && tbl.view12 == 1)
+						if (!tf.endLine && !symHexFlag && !symFlag && tbl.pass == 1)
 						{
 							continue;
 						}
@@ -3790,7 +3790,7 @@ namespace cyvera
 						// after.
 						if (tbl.flag == 0)
 						{
-							if (tbl.view12 == 2)
+							if (tbl.pass == 2)
 							{
 								if (newLine != null)
 								{
@@ -3810,7 +3810,7 @@ namespace cyvera
 
 						if (tbl.intbl == 1)
 						{
-							if (tbl.view12 == 2)
+							if (tbl.pass == 2)
 							{
 								if (tbl.flag == 1 || tbl.flag == 2)
 								{
@@ -4716,9 +4716,9 @@ namespace cyvera
 				// The table is saved before measuring and restored after it, because measuring
 				// builds cells that the output pass must see again from the same start.
 				tbls.TableCopy(tbl);
-				tbl.view12 = 1;
+				tbl.pass = 1;
 				wl = ParseLineCorrect(xref, rtfByte, posEnd, f, c, img, lpp, ltf, null, ts, ps, tblp);
-				tbl.view12 = 2;
+				tbl.pass = 2;
 				int vs = tbls.r;
 				tbl.TableCopy(tbls);
 				if (tbl.arTrow.Count >= tblSecondView.arTrow.Count)

@@ -189,7 +189,7 @@ namespace cyvera
         }
 
         /// <summary>
-        /// bx, by and view12 keep their values here. r and c at -1 mean no current row or column.
+        /// bx, by and pass keep their values here. r and c at -1 mean no current row or column.
         /// </summary>
         public void Clear()
         {
@@ -271,7 +271,7 @@ namespace cyvera
             (tbl).c = this.c;
             (tbl).rh = this.rh;
             (tbl).flag = this.flag;
-            (tbl).view12 = this.view12;
+            (tbl).pass = this.pass;
             (tbl).intbl = this.intbl;
             for (int j = 0; j < 4; j++)
                 (tbl).pad[j] = this.pad[j];
@@ -320,7 +320,7 @@ namespace cyvera
         public int c;       // Current clumn
         public int rh;      // Row Height
         public int flag;
-        public int view12;
+        public int pass;
         public int intbl;
         public double[] pad = new double[4];
     }
