@@ -172,6 +172,29 @@ namespace Tests
         }
 
         [Fact]
+        public void CallerFontColourLeavesCellBackgroundsTheirDocumentColour()
+        {
+            string input = Path.Combine(Pdf.TempDir(), "shade.rtf");
+            File.WriteAllText(input, @"{\rtf1\ansi\deff0{\fonttbl{\f0\froman Times New Roman;}}" + "\r\n" +
+                @"{\colortbl;\red255\green0\blue0;\red200\green200\blue255;}" + "\r\n" +
+                @"\pard Before the table, {\cf1 red run}.\par" + "\r\n" +
+                @"\trowd\clcbpat2\cellx3000\cellx6000" + "\r\n" +
+                @"\pard\intbl Shaded cell\cell Plain cell\cell\row" + "\r\n" +
+                @"\pard After the table, {\plain plain run}.\par" + "\r\n" + "}");
+            var conv = new PdfMetamorphosis();
+            conv.TextStyle.FontColor.SetRGB(0, 128, 0);
+
+            Assert.Equal(0, conv.RtfToPdfConvertFile(input, input + ".pdf"));
+
+            string pdf = Pdf.Latin1(File.ReadAllBytes(input + ".pdf"));
+            Assert.Contains(".784 .784 1.000 rg", pdf);
+            var runs = System.Text.RegularExpressions.Regex.Matches(pdf, @"([\d.]+ [\d.]+ [\d.]+) rg\r/F\d+ [\d.]+ Tf\s*1 0 0 1 [\d.]+ [\d.]+ Tm\s*\((.*?)\) ?Tj");
+            Assert.Equal(8, runs.Count);
+            foreach (System.Text.RegularExpressions.Match run in runs)
+                Assert.True(run.Groups[1].Value == ".000 .502 .000", run.Groups[2].Value + " is in " + run.Groups[1].Value);
+        }
+
+        [Fact]
         public void DocumentHeadersAndFootersHoldOnLaterPages()
         {
             var conv = new PdfMetamorphosis();

@@ -1042,14 +1042,13 @@ namespace cyvera
             tf.arColor.Add(new PosStruct(0, rtfByte.Length, 0));
 
 
-            // A caller colour replaces the whole colour table, so every text run uses it at index
-            // 0.
+            // A caller colour is added after the document's colours and every text run uses it;
+            // cell backgrounds and highlights keep the document's colour numbers.
             if (ts.FontColor.r != -1 && ts.FontColor.g != -1 && ts.FontColor.b != -1)
             {
-                c.ColorTable.Clear();
                 c.AddColor(ts.FontColor.r, ts.FontColor.g, ts.FontColor.b);
                 tf.arColor.Clear();
-                tf.arColor.Add(new PosStruct(0, rtfByte.Length, 0));
+                tf.arColor.Add(new PosStruct(0, rtfByte.Length, c.ColorTable.Count - 1));
             }
             this.tf.arBold.Add(new PosStruct(0, rtfByte.Length, 0));
             this.tf.arItalic.Add(new PosStruct(0, rtfByte.Length, 0));

@@ -1533,7 +1533,11 @@ namespace cyvera
 				PosStruct psColor = new PosStruct();
 				psColor.item = (0);
 				psColor.epos = (int)cbPos;
-				tf.arColor.Add(psColor);
+				// Colour 0 is left out when the style gives a fixed font colour, as for \cf.
+				if ((ts.FontColor.r == (-1) || ts.FontColor.g == (-1) || ts.FontColor.b == (-1)))
+				{
+					tf.arColor.Add(psColor);
+				}
 				PosStruct ps2 = new PosStruct();
 				ps2.item = (0);
 				ps2.epos = (int)cbPos;
